@@ -1,0 +1,32 @@
+using System;
+using Microsoft.Win32;
+
+namespace TSscan_Client
+{
+    class RegMon
+    {
+        RegistryMonitor TwainRegistryChange = new RegistryMonitor(RegistryHive.CurrentUser, "Software\\QuaroRio\\TSScan\\TwainProgress");
+
+        public RegMon()
+        {
+            if (Registry.CurrentUser.OpenSubKey("Software\\QuaroRio\\TSScan\\TwainProgress", true) == null)
+            {
+                Registry.CurrentUser.CreateSubKey("Software\\QuaroRio\\TSScan\\TwainProgress");
+            }
+            TwainRegistryChange.RegChanged += TwainRegistryChange_Check;
+            TwainRegistryChange.Start();
+        }
+
+        private void TwainRegistryChange_Check(object sender, EventArgs e)
+        {
+            RegistryKey HKCU = Registry.CurrentUser.OpenSubKey("Software\\QuaroRio\\TSScan\\TwainProgress", true);
+            string progress = (string)HKCU.GetValue("progress");
+            if (progress != null)
+            {
+                frmMain.communication("scanningupdate" + progress);
+                HKCU.DeleteValue("progress");
+            }
+            HKCU.Close();
+        }
+    }
+}

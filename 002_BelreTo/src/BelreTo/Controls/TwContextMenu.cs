@@ -1,0 +1,9 @@
+namespace BelreTo.Controls
+{
+    public class TwContextMenu : System.Windows.Forms.ContextMenuStrip
+    {
+        public TwContextMenu()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace TwLanguage
+{
+    public enum RegistryLanguageProductId
+    { 
+        TSPrintServer,
+        TSPrintClient,
+        TSScanServer,
+        TSScanClient,
+        TSWebCamServer,
+        TSWebCamClient,
+        NotConfigured
+    }
+}
