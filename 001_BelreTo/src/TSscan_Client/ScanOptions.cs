@@ -103,19 +103,19 @@ namespace TSscan_Client
 
         public string ReadPageSize()
         {
-            var iniFile = new Ini.IniFile(Functions.profilelocation("") + "Scanners.ini");
+            var iniFile = new IniFile(Functions.profilelocation("") + "Scanners.ini");
             return iniFile.IniReadValue("SelectedScanner", "pagesizes");
         }
 
         public string ReadResolutions()
         {
-            var iniFile = new Ini.IniFile(Functions.profilelocation("") + "Scanners.ini");
+            var iniFile = new IniFile(Functions.profilelocation("") + "Scanners.ini");
             return iniFile.IniReadValue("SelectedScanner", "resolutions");
         }
 
         public void WriteSelectedScanner(string scanner)
         {
-            var iniFile = new Ini.IniFile(Functions.profilelocation("") + "Scanners.ini");
+            var iniFile = new IniFile(Functions.profilelocation("") + "Scanners.ini");
             iniFile.IniWriteValue("SelectedScanner", "scanner", scanner);
         }
 

@@ -28,6 +28,7 @@ namespace BelreTo.Controls {
 
         public PdfImageInfo(IDocumentManager pdfPrint, string password) {
             this.pdfPrint = pdfPrint;
+            this.DocumentManager = pdfPrint;
             this.PDFPassword = password;
         }
     }

@@ -4,6 +4,7 @@ namespace BelreTo.Controls
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Drawing;
+    using System.Drawing.Imaging;
     using System.IO;
     using System.Windows.Forms;
     using BelreTo.Data;
@@ -235,6 +236,31 @@ namespace BelreTo.Controls
 
         public void AddImage(string fileFullPath)
         {
+            int pageCount = 1;
+            try
+            {
+                using (Image image = Image.FromFile(fileFullPath))
+                {
+                    if (Array.IndexOf(image.FrameDimensionsList, FrameDimension.Page.Guid) >= 0)
+                    {
+                        pageCount = image.GetFrameCount(FrameDimension.Page);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("AddImage excpetion: " + ex.Message);
+                return;
+            }
+
+            if (pageCount > 1)
+            {
+                this.AddMultiPageImage(fileFullPath);
+            }
+            else
+            {
+                this.AddSingleImage(fileFullPath);
+            }
         }
 
         private void AddSingleImage(string fileFullPath)
@@ -262,6 +288,33 @@ namespace BelreTo.Controls
 
         private void AddMultiPageImage(string fileFullPath)
         {
+            try
+            {
+                using (Image image = Image.FromFile(fileFullPath))
+                {
+                    int pageCount = image.GetFrameCount(FrameDimension.Page);
+                    for (int pageNum = 0; pageNum < pageCount; pageNum++)
+                    {
+                        image.SelectActiveFrame(FrameDimension.Page, pageNum);
+                        string storageKey = fileFullPath + "_Page" + pageNum;
+                        using (Bitmap page = new Bitmap(image))
+                        {
+                            this.DocumentManager.SetObject(storageKey, page.ImageToByte());
+                            this.images.Add(new StorageItem(DocumentManager, storageKey, page.ResizeBitmap(this.ThumbnailImage.Width, this.ThumbnailImage.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb), fileFullPath));
+                        }
+                        this.imageKey++;
+                    }
+                }
+                this.UpdateImageControls();
+                this.Invalidate(false);
+                this.RaiseItemCountChanged();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("AddMultiPageImage excpetion: " + ex.Message);
+            }
+
+            GC.Collect();
         }
         
 

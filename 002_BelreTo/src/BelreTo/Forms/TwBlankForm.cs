@@ -7,7 +7,6 @@ using System.Resources;
 using System.Windows.Forms;
 using BelreTo.Controls;
 using BelreTo.Styles;
-using BelreTo.Types;
 using BelreTo.Utils;
 using TwLanguage;
 using System.Security.Permissions;

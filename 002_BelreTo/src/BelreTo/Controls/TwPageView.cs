@@ -1,0 +1,20 @@
+using BelreTo.Styles;
+
+namespace BelreTo.Controls
+{
+    /// <summary>
+    /// A page of a form; keeps the style the form hands on to it.
+    /// </summary>
+    public class TwPageView : TwPanel
+    {
+        private ITwStyle twStyle = new TwDefaultStyle();
+
+        internal ITwStyle TwStyle { get { return twStyle; } }
+
+        internal void SetTwStyle(ITwStyle twStyle)
+        {
+            this.twStyle = twStyle;
+            this.Invalidate();
+        }
+    }
+}
