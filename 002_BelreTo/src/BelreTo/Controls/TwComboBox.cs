@@ -242,7 +242,9 @@ namespace BelreTo.Controls
         /// <param name="e">paint event args</param>
         protected virtual void OnPaintForeground(PaintEventArgs e)
         {
-            ItemHeight = GetPreferredSize(Size.Empty).Height;
+            int itemHeight = GetPreferredSize(Size.Empty).Height;
+            if (ItemHeight != itemHeight) // Mono's setter repaints at once, which would call this again
+                ItemHeight = itemHeight;
             e.Graphics.DrawImage(TALBEVANResources.DropDownArrow, this.Width - 20, (this.Height / 2) - 6);
 
             if (this.DropDownStyle != ComboBoxStyle.Simple)

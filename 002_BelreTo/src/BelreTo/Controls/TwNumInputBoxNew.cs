@@ -163,6 +163,7 @@ namespace BelreTo.Controls
 		protected override void OnResize(EventArgs e)
 		{
 			base.OnResize(e);
+			if (baseUpDownText != null) // Mono's base constructor already resizes
 			baseUpDownText.Location = new Point(baseUpDownText.Location.X, 6);
 			this.Height = TwUtil.GetDPIScaledValue(32);
 		}

@@ -4,6 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
 namespace BelreTo.Utils
 {
@@ -21,7 +22,8 @@ namespace BelreTo.Utils
         {
             if (scalingFactor == 0)
             {
-                using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
+                using (Control control = new Control())
+                using (Graphics g = control.CreateGraphics())
                 {
                     scalingFactor = g.DpiX / 96F;
                 }
