@@ -294,7 +294,9 @@ namespace BelreTo.Controls
             stringFormat.Alignment = StringAlignment.Center;
             stringFormat.LineAlignment = StringAlignment.Center;
             b = new SolidBrush(tabPage.ForeColor);
-            Font = new System.Drawing.Font(style.GetFontFamily(), TwUtil.GetDPIScaledValue((int)DefaultFontSize), System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
+            Font tabFont = new System.Drawing.Font(style.GetFontFamily(), TwUtil.GetDPIScaledValue((int)DefaultFontSize), System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
+            if (!tabFont.Equals(Font)) // Mono repaints on every Font set, even of an equal font
+                Font = tabFont;
 
             g.DrawString(tabPage.Text, Font, b, tabTextArea, stringFormat);
 
