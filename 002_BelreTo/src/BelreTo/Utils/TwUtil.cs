@@ -65,7 +65,6 @@ namespace BelreTo.Utils
         public static Bitmap Indexed2Image(Image image, PixelFormat format)
         {
             Bitmap bitmap = new Bitmap(image.Width, image.Height, format);
-            bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
             using (Graphics g = Graphics.FromImage(bitmap))
             {
                 g.DrawImage(image, 0, 0, image.Width, image.Height);
