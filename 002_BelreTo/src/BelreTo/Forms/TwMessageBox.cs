@@ -42,6 +42,7 @@ namespace BelreTo.Forms
             if (Style != null)
             {
                 msgForm.Style = Style;
+                msgForm.SetTwStyle(Style);
             }
             return msgForm;
         }
