@@ -73,10 +73,10 @@ namespace BelreTo.Controls
 
 		private void ResolveBaseControls()
 		{
-			if (this.Controls[1].GetType().ToString().Contains("UpDownEdit")) { baseUpDownText = this.Controls[1]; }
+			if (this.Controls[1].GetType().ToString().Contains("UpDownEdit") || this.Controls[1].GetType().ToString().Contains("UpDownTextBox")) { baseUpDownText = this.Controls[1]; }
 			else { baseUpDownText = this.Controls[0]; }
 
-			if (this.Controls[0].GetType().ToString().Contains("UpDownButtons")) { baseUpDownButtons = this.Controls[0]; }
+			if (this.Controls[0].GetType().ToString().Contains("UpDownButtons") || this.Controls[0].GetType().ToString().Contains("UpDownSpinner")) { baseUpDownButtons = this.Controls[0]; }
 			else { baseUpDownButtons = this.Controls[1]; }
 		}
 
