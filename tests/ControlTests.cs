@@ -191,7 +191,8 @@ namespace BelreTo.Tests
         [Fact]
         public void EnterTakesValueInsideRangeAndArrowsStep()
         {
-            TwNumInputBoxNew box = new TwNumInputBoxNew { Minimum = -10, Maximum = 100 };
+            TwNumInputBoxNew box = new TwNumInputBoxNew { Minimum = -10, Maximum = 100, Width = 100 };
+            Assert.True(Inner(box).Width > 50);
             Assert.False(Press(box, '7'));
             Assert.False(Press(box, '-'));
             Assert.True(Press(box, 'a'));
