@@ -78,6 +78,28 @@ namespace BelreTo.Tests
         }
 
         [Fact]
+        public void FindsItsIniThroughTheRegistryWhenNoneIsBesideIt()
+        {
+            string ini = Path.Combine(folder, "elsewhere.ini");
+            File.WriteAllText(ini, "[Log]\r\nEnabled=True\r\nLevel=ERROR\r\n");
+            File.Delete(iniPath);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\QuaroRio\\Tests"))
+            {
+                key.SetValue("LogSettings", ini);
+            }
+            try
+            {
+                log.RegistryKeyToSettingsPath = new RegistryLocation(RegistryHive.CurrentUser, "Software\\QuaroRio\\Tests", "LogSettings");
+                Assert.Equal(LogLevel.ERROR, log.Settings.LogLevel);
+            }
+            finally
+            {
+                log.RegistryKeyToSettingsPath = null;
+                Registry.CurrentUser.DeleteSubKey("Software\\QuaroRio\\Tests");
+            }
+        }
+
+        [Fact]
         public void EncryptsNonDebugLinesWithoutAValidKey()
         {
             Configure("Level=INFO\r\nMaxFileNumber=1\r\nPrivateKeyLocation=" + Path.Combine(folder, "missing.xml") + "\r\n");
@@ -231,7 +253,7 @@ namespace BelreTo.Tests
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Owner != null && f.Controls.OfType<Button>().Any());
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Owner != null && f.Controls.OfType<Button>().Any());
                 if (box == null) return;
                 timer.Stop();
                 ownerTopMost = box.Owner.TopMost;

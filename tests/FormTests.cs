@@ -201,19 +201,20 @@ namespace BelreTo.Tests
         private static Bitmap shownIcon;
 
         /// <summary>
-        /// Shows the dialog and clicks the button with the given text once it is up.
+        /// Shows the dialog; once its buttons are up, looks at it and clicks the button with the given text.
         /// </summary>
-        private static DialogResult ShowAndClick(Func<DialogResult> show, string buttonText)
+        private static DialogResult ShowAndClick(Func<DialogResult> show, string buttonText, Action<TwMessageBoxForm> look = null)
         {
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
                 TwMessageBoxForm box = Application.OpenForms.OfType<TwMessageBoxForm>().FirstOrDefault();
-                if (box == null) return;
+                List<TwButton> buttons = box == null ? new List<TwButton>() : Forms.All(box).OfType<TwButton>().ToList();
+                if (!buttons.Any() || !box.Visible) return;
                 timer.Stop();
-                List<TwButton> buttons = Forms.All(box).OfType<TwButton>().ToList();
                 buttonTexts = buttons.Select(b => b.Text).ToList();
                 shownIcon = box.MessageIcon;
+                if (look != null) look(box);
                 buttons.First(b => b.Text == buttonText).PerformClick();
             };
             timer.Start();
@@ -227,7 +228,7 @@ namespace BelreTo.Tests
             Assert.Equal(DialogResult.Yes, ShowAndClick(() => TwMessageBox.Show("Delete?", "Scan", MessageBoxButtons.YesNo, MessageBoxIcon.Warning), "Yes"));
             Assert.Equal(new[] { "No", "Yes" }, buttonTexts);
             Assert.NotNull(shownIcon);
-            Assert.Equal(DialogResult.No, ShowAndClick(() => TwMessageBox.Show("Delete?", "Scan", MessageBoxButtons.YesNo, MessageBoxIcon.Error, MessageBoxButtonDefault()), "No"));
+            Assert.Equal(DialogResult.No, ShowAndClick(() => TwMessageBox.Show("Delete?", "Scan", MessageBoxButtons.YesNo, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1), "No"));
             Assert.Equal(DialogResult.Retry, ShowAndClick(() => TwMessageBox.Show("No scanner", "Scan", MessageBoxButtons.RetryCancel, MessageBoxIcon.Error), "Retry"));
             Assert.Equal(DialogResult.Cancel, ShowAndClick(() => TwMessageBox.Show("No scanner", "Scan", MessageBoxButtons.RetryCancel, MessageBoxIcon.Error), "Cancel"));
             Assert.Equal(new[] { "Cancel", "Retry" }, buttonTexts);
@@ -235,8 +236,6 @@ namespace BelreTo.Tests
             Assert.Equal(new[] { "OK" }, buttonTexts);
             Assert.Null(shownIcon);
         }
-
-        private static MessageBoxDefaultButton MessageBoxButtonDefault() { return MessageBoxDefaultButton.Button1; }
 
         [Fact]
         public void OwnerFormAndSharedStyle()
@@ -246,23 +245,18 @@ namespace BelreTo.Tests
             TwMessageBox.SetTwStyle(new RedStyle());
             try
             {
+                Form shownOwner = null;
+                bool topMost = false;
                 Color confirmColour = Color.Empty;
-                Timer timer = new Timer { Interval = 50 };
-                timer.Tick += (s, e) =>
+                Assert.Equal(DialogResult.OK, ShowAndClick(() => TwMessageBox.Show(owner, "Saved", "Scan", MessageBoxButtons.OKCancel, MessageBoxIcon.Information), "OK", box =>
                 {
-                    TwMessageBoxForm box = Application.OpenForms.OfType<TwMessageBoxForm>().FirstOrDefault();
-                    if (box == null) return;
-                    timer.Stop();
-                    Assert.Same(owner, box.Owner);
-                    Assert.True(box.TopMost);
-                    TwButton ok = Forms.All(box).OfType<TwButton>().Single();
-                    confirmColour = ok.BackColor;
-                    ok.PerformClick();
-                };
-                timer.Start();
-                Assert.Equal(DialogResult.OK, TwMessageBox.Show(owner, "Saved", "Scan", MessageBoxButtons.OKCancel, MessageBoxIcon.Information));
+                    shownOwner = box.Owner;
+                    topMost = box.TopMost;
+                    confirmColour = Forms.All(box).OfType<TwButton>().Single().BackColor;
+                }));
+                Assert.Same(owner, shownOwner);
+                Assert.True(topMost);
                 Assert.Equal(Color.Red, confirmColour);
-                timer.Dispose();
             }
             finally
             {

@@ -67,6 +67,14 @@ namespace BelreTo.Tests
             Assert.Equal(Color.Black.ToArgb(), image.GetPixel(30, 20).ToArgb());
             Assert.Equal(Color.White.ToArgb(), image.GetPixel(60, 20).ToArgb());
             Assert.Equal(Color.White.ToArgb(), ((Bitmap)view.GetOriginalImage()).GetPixel(30, 20).ToArgb());
+
+            view.UseCensorTool = false;
+            Point start = box.Location;
+            Cursor.Position = box.PointToScreen(new Point(10, 10));
+            Ui.Call(box, "OnMouseDown", Ui.Left(10, 10));
+            Ui.Call(box, "OnMouseMove", Ui.Left(30, 25));
+            Ui.Call(box, "OnMouseUp", Ui.Left(30, 25));
+            Assert.Equal(new Point(start.X + 20, start.Y + 15), box.Location);
             host.Close();
         }
 

@@ -3,16 +3,12 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace BelreTo.Utils
 {
     public static class TwUtil
     {
-        [DllImport("dwmapi.dll", EntryPoint = "DwmIsCompositionEnabled")]
-        private static extern int DwmIsCompositionEnabled(ref int pfEnabled);
-
         private static float scalingFactor;
 
         /// <summary>
@@ -54,7 +50,7 @@ namespace BelreTo.Utils
             int enabled = 0;
             if (Environment.OSVersion.Version.Major >= 6)
             {
-                DwmIsCompositionEnabled(ref enabled);
+                Forms.SizableForm.DwmIsCompositionEnabled(ref enabled);
             }
             return enabled == 1;
         }
