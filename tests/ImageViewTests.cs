@@ -96,6 +96,7 @@ namespace BelreTo.Tests
             Assert.Equal(new Rectangle(10, 10, 50, 40), view.GetSelection());
             MenuItem crop = Ui.Get<ContextMenu>(view, "ImageContextMenu").MenuItems[0];
             Ui.Call(view, "CropItem_Click", crop, EventArgs.Empty);
+            Application.DoEvents(); // delivers the Escape that the crop sends, before any later dialog takes it
             Assert.Equal(new RectangleF(10, 10, 50, 40), cropped);
             Assert.Equal(1, resizes);
             Assert.Equal(Rectangle.Empty, view.GetSelection());
