@@ -160,6 +160,7 @@ namespace BelreTo.Controls
         {
             base.DestroyHandle();
 
+            if (Parent != null) // Mono has already taken the control from its parent when a closing form disposes it
             Parent.Controls.Remove(mainPanel);
         }
 
