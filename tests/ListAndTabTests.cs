@@ -170,7 +170,15 @@ namespace BelreTo.Tests
             Ui.Call(Ui.Get<Control>(tabs, "menuButton"), "OnClick", EventArgs.Empty);
             Assert.Equal(TwTabControl.CollapsedSideBarWidth, tabs.Left);
             Assert.Equal(sideBar.Width - TwTabControl.CollapsedSideBarWidth, tabs.Width);
+
+            Exception thrown = null;
+            System.Threading.ThreadExceptionEventHandler onException = (s, e) => thrown = e.Exception;
+            Application.ThreadException += onException;
             host.Close();
+            Application.DoEvents();
+            Application.ThreadException -= onException;
+            Assert.Null(thrown);
+            Assert.True(tabs.IsDisposed);
         }
     }
 }
