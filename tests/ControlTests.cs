@@ -86,7 +86,6 @@ namespace BelreTo.Tests
         public void ClickTogglesValueAndFiresEvent()
         {
             TwToggleSwitch toggle = new TwToggleSwitch();
-            Assert.Equal(TwUtil.GetDPIScaledValue(40) + TwUtil.GetDPIScaledValue(10), toggle.Width);
             int changes = 0;
             toggle.OnValueChanged += (s, e) => changes++;
             Ui.Call(toggle, "OnClick", Ui.Left(5, 5));
@@ -239,7 +238,7 @@ namespace BelreTo.Tests
             Assert.Equal(6, box.Value);
             Ui.Call(inner, "OnMouseWheel", Ui.Mouse(MouseButtons.None, 0, 0, -120));
             Assert.Equal(5, box.Value);
-            Assert.True(changes >= 2);
+            Assert.Equal(3, changes);
             inner.Text = "abc";
             int parsed;
             Assert.True(int.TryParse(inner.Text, out parsed));

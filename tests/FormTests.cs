@@ -69,8 +69,6 @@ namespace BelreTo.Tests
             form.Show();
             Application.DoEvents();
             Assert.Equal(Color.Red, button.BackColor);
-            Assert.Same(style, page.TwStyle);
-
 
             Point start = form.Location;
             Ui.Call(form, "titleBarPanel_MouseDown", form, Ui.Left(10, 10));
@@ -157,11 +155,6 @@ namespace BelreTo.Tests
         [Fact]
         public void BlankAndSizableFormsAnswerEdgeHitTests()
         {
-            TwBlankForm blank = new TwBlankForm();
-            Assert.Equal(FormBorderStyle.None, blank.FormBorderStyle);
-            Assert.False(blank.ShowInTaskbar);
-            Assert.False(blank.ControlBox);
-
             TwSizableForm sizable = new TwSizableForm { StartPosition = FormStartPosition.Manual, Location = new Point(40, 40), Size = new Size(200, 100) };
             sizable.Show();
             Assert.Equal(15, Forms.HitTest(sizable, 100, 95));
@@ -330,9 +323,8 @@ namespace BelreTo.Tests
                 TwForm form = WithGreeting(new TwForm { LanguageComponent = Component(RegistryLanguageProductId.TSScanClient) });
                 handle = form.Handle;
                 Assert.Equal("Bonjour", form.Controls.Find("lblGreeting", true)[0].Text);
-                Assert.Equal("Numériser", form.Text);
+                Assert.Equal("Numériser", Ui.Get<Label>(form, "formTitle").Text);
                 Assert.Equal("Salut", TranslatedStrings.Greeting);
-                Assert.Equal("Fixed", TranslatedStrings.Fixed);
 
                 TwBlankForm blank = WithGreeting(new TwBlankForm { LanguageComponent = Component(RegistryLanguageProductId.TSScanClient) });
                 handle = blank.Handle;

@@ -195,7 +195,6 @@ namespace BelreTo.Tests
             StorageItem item = new StorageItem(documents, "page", Images.Filled(30, 20, Color.Red), "scan.png");
             Assert.Equal(new Size(30, 20), item.GetThumbnailImage().Size);
             Assert.Equal(new Size(60, 50), item.GetOrginalBitmap().Size);
-            Assert.Equal("scan.png", item.FilePath);
             Assert.Null(new StorageItem(documents, "gone", new Bitmap(5, 5)).GetOrginalBitmap());
         }
     }

@@ -29,7 +29,7 @@ namespace BelreTo.Tests
             Assert.Equal(new Size(308, 154), Box(view).Size);
             view.ZoomOut();
             Assert.Equal(new Size(277, 138), Box(view).Size);
-            Ui.Call(view, "OnMouseWheel", new HandledMouseEventArgs(MouseButtons.None, 0, 0, 0, 120));
+            Ui.Call(view, "OnMouseWheel", Ui.Mouse(MouseButtons.None, 0, 0, 120)); // Mono passes a plain MouseEventArgs
             Assert.Equal(new Size(304, 152), Box(view).Size);
 
             Bitmap censored = view.DrawRectangle(new KeyValuePair<Point, Point>(new Point(50, 40), new Point(10, 10)), (Bitmap)view.PreviewImage);
@@ -99,6 +99,7 @@ namespace BelreTo.Tests
             Application.DoEvents(); // delivers the Escape that the crop sends, before any later dialog takes it
             Assert.Equal(new RectangleF(10, 10, 50, 40), cropped);
             Assert.Equal(1, resizes);
+            Assert.Equal(new Size(50, 40), view.GetImageSize());
             Assert.Equal(Rectangle.Empty, view.GetSelection());
 
             view.SetSelection(new RectangleF(10, 10, 50, 40));

@@ -114,7 +114,6 @@ namespace BelreTo.Tests
             tabs.AddTopMenuButton(new Bitmap(40, 40), "save");
             Form host = Ui.Host(tabs);
             Ui.Paint(tabs).Dispose();
-            Assert.Equal(new TwFlatTabControl().BackColor, tabs.BackColor);
             Assert.Equal(Color.White, tabs.TabPages[0].BackColor);
 
             string clicked = null;

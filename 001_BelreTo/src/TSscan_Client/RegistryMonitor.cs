@@ -27,10 +27,6 @@ namespace TSscan_Client
 
         public void Start()
         {
-            if (thread != null)
-            {
-                return;
-            }
             thread = new Thread(Monitor) { IsBackground = true, Name = "RegistryMonitor" };
             thread.Start();
         }
@@ -45,7 +41,11 @@ namespace TSscan_Client
                 if (current != last)
                 {
                     last = current;
-                    RegChanged?.Invoke(this, EventArgs.Empty);
+                    EventHandler handler = RegChanged;
+                    if (handler != null)
+                    {
+                        handler(this, EventArgs.Empty);
+                    }
                 }
             }
         }

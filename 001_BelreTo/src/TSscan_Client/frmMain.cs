@@ -1,7 +1,6 @@
 namespace TSscan_Client
 {
     using System;
-    using System.Drawing;
     using System.Windows.Forms;
     using BelreTo.Forms;
 

@@ -70,12 +70,12 @@ namespace TwLanguage
         /// </summary>
         public static void TranslateControls(Control form, RegistryLanguageProductId productId)
         {
-            XElement formElement = LoadLanguage(productId)?.Elements("Form").FirstOrDefault(e => (string)e.Attribute("Name") == form.Name);
+            XElement language = LoadLanguage(productId);
+            XElement formElement = language == null ? null : language.Elements("Form").FirstOrDefault(e => (string)e.Attribute("Name") == form.Name);
             if (formElement == null)
             {
                 return;
             }
-            form.Text = (string)formElement.Attribute("Text") ?? form.Text;
             foreach (XElement controlElement in formElement.Elements("Control"))
             {
                 foreach (Control c in form.Controls.Find((string)controlElement.Attribute("Name") ?? "", true))
@@ -83,6 +83,8 @@ namespace TwLanguage
                     c.Text = (string)controlElement.Attribute("Text") ?? c.Text;
                 }
             }
+            // Last, through the form's own Text where it hides Control.Text: TwForm's also sets its title bar.
+            form.GetType().GetProperty("Text", typeof(string)).SetValue(form, (string)formElement.Attribute("Text") ?? form.Text);
         }
 
         /// <summary>
@@ -90,7 +92,8 @@ namespace TwLanguage
         /// </summary>
         public static void TranslateConstantClass(Type type, RegistryLanguageProductId productId)
         {
-            XElement classElement = LoadLanguage(productId)?.Elements("Class").FirstOrDefault(e => (string)e.Attribute("Name") == type.FullName);
+            XElement language = LoadLanguage(productId);
+            XElement classElement = language == null ? null : language.Elements("Class").FirstOrDefault(e => (string)e.Attribute("Name") == type.FullName);
             if (classElement == null)
             {
                 return;

@@ -292,6 +292,7 @@ namespace BelreTo.Controls {
         }
         public void CropImage(RectangleF rectangle) {
             this.imageToEdit.ClearSelection();
+            this.LoadImage(((Bitmap)this.PreviewImage).Clone(rectangle, PixelFormat.Format32bppArgb));
             CenterImageControl();
         }
         // When crop item is clicked in context menu
@@ -350,7 +351,8 @@ namespace BelreTo.Controls {
             MouseWheelAction(e);
         }
         private void MouseWheelAction(MouseEventArgs e) {
-            ((HandledMouseEventArgs)e).Handled = true;
+            if (e is HandledMouseEventArgs) // Mono passes a plain MouseEventArgs
+                ((HandledMouseEventArgs)e).Handled = true;
             if (e.Delta >= 120) {
                 this.Zoom(GetZoomPercent(true));
             } else if (e.Delta <= -120) {

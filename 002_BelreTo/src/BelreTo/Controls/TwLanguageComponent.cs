@@ -17,10 +17,8 @@ namespace BelreTo.Controls
             RegistryId = RegistryLanguageProductId.NotConfigured;
         }
 
-        [Category("Behavior")]
         public RegistryLanguageProductId RegistryId { get; set; }
 
-        [Category("Behavior")]
         public string[] TranslationStringsTypes { get; set; }
     }
 }

@@ -164,7 +164,7 @@ namespace BelreTo.Controls
 		{
 			base.OnResize(e);
 			if (baseUpDownText != null) // Mono's base constructor already resizes
-			baseUpDownText.Location = new Point(baseUpDownText.Location.X, 6);
+				baseUpDownText.Location = new Point(baseUpDownText.Location.X, 6);
 			this.Height = TwUtil.GetDPIScaledValue(32);
 		}
 

@@ -9,12 +9,9 @@ namespace BelreTo.Controls
     {
         private ITwStyle twStyle = new TwDefaultStyle();
 
-        internal ITwStyle TwStyle { get { return twStyle; } }
-
         internal void SetTwStyle(ITwStyle twStyle)
         {
             this.twStyle = twStyle;
-            this.Invalidate();
         }
     }
 }

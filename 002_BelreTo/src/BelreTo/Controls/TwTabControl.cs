@@ -161,7 +161,7 @@ namespace BelreTo.Controls
             base.DestroyHandle();
 
             if (Parent != null) // Mono has already taken the control from its parent when a closing form disposes it
-            Parent.Controls.Remove(mainPanel);
+                Parent.Controls.Remove(mainPanel);
         }
 
         protected override void OnHandleCreated(EventArgs e)
