@@ -191,10 +191,13 @@ namespace BelreTo.Tests
         public void EnterTakesValueInsideRangeAndArrowsStep()
         {
             TwNumInputBoxNew box = new TwNumInputBoxNew { Minimum = -10, Maximum = 100, Width = 100 };
+            Form host = Ui.Host(box);
             Assert.True(Inner(box).Width > 50);
+            Assert.True(Inner(box).Top >= 0 && Inner(box).Bottom <= box.ClientSize.Height);
             Assert.False(Press(box, '7'));
             Assert.False(Press(box, '-'));
             Assert.True(Press(box, 'a'));
+            Assert.True(Press(box, '^'));
 
             Inner(box).Text = "42";
             Press(box, '\r');
@@ -203,11 +206,15 @@ namespace BelreTo.Tests
             Press(box, '\r');
             Assert.Equal(42, box.Value);
 
-            box.UpButton();
+            Point up = new Point(box.ClientSize.Width - 8, 3), down = new Point(box.ClientSize.Width - 8, box.ClientSize.Height - 3);
+            Cursor.Position = box.PointToScreen(up);
+            Ui.Call(box, "OnMouseUp", Ui.Left(up.X, up.Y));
             Assert.Equal(43, box.Value);
             Assert.Equal("43", Inner(box).Text);
-            box.DownButton();
+            Cursor.Position = box.PointToScreen(down);
+            Ui.Call(box, "OnMouseUp", Ui.Left(down.X, down.Y));
             Assert.Equal("42", Inner(box).Text);
+            host.Close();
         }
 
         [Fact]

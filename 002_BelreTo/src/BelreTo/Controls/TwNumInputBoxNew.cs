@@ -93,7 +93,7 @@ namespace BelreTo.Controls
 			}
 			else if (!Char.IsControl(e.KeyChar))
 			{
-				bool containsInvalidCharacters = Regex.IsMatch(e.KeyChar.ToString(), "[^0-9^\\-]");
+				bool containsInvalidCharacters = Regex.IsMatch(e.KeyChar.ToString(), "[^0-9\\-]");
 				if (containsInvalidCharacters)
                     e.Handled = true;
 			}
@@ -164,7 +164,13 @@ namespace BelreTo.Controls
 		{
 			base.OnResize(e);
 			if (baseUpDownText != null) // Mono's base constructor already resizes
+			{
+				// Mono lays out no hidden child and keeps an up-down at its font's height: follow the size here
+				baseUpDownButtons.Left = ClientSize.Width - baseUpDownButtons.Width;
+				baseUpDownText.Width = baseUpDownButtons.Left;
 				baseUpDownText.Location = new Point(baseUpDownText.Location.X, 6);
+				TwNumInputBoxNew_LocationChanged(baseUpDownText, e);
+			}
 			this.Height = TwUtil.GetDPIScaledValue(32);
 		}
 
@@ -258,6 +264,13 @@ namespace BelreTo.Controls
 			{
 				this.DownButton();
 			}
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			if (e.Button == MouseButtons.Left && Type.GetType("Mono.Runtime") != null) // Mono's UpDownBase raises no MouseClick
+				OnMouseClick(e);
 		}
 
 		protected override void OnMouseMove(MouseEventArgs e)
