@@ -132,11 +132,13 @@ namespace BelreTo.Tests
             list.MoveLeft("imageControl_0");
             Assert.Equal(first, list.Items[0].StorageKey);
 
-            TwImageEventArgs edited = null;
+            TwImageEventArgs edited = null, editClicked = null;
             list.OnItemDoubleClick += (s, e) => edited = e;
+            list.OnItemEditClick += (s, e) => editClicked = e;
             Ui.Call(list, "MenuButton_Click", Box(2).Controls["editButton"], Ui.Left(1, 1));
             Assert.Equal(2, edited.ImageId);
             Assert.Equal(list.Items[2].StorageKey, edited.StorageKey);
+            Assert.Equal(2, editClicked.ImageId);
             Ui.Call(list, "PictureBox_DoubleClick", Box(1), Ui.Left(1, 1));
             Assert.Equal(1, edited.ImageId);
 
@@ -151,15 +153,19 @@ namespace BelreTo.Tests
             AddImages(4);
             string[] keys = list.Items.Select(i => i.StorageKey).ToArray();
             list.AddImage(new FileImageInfo { StorageKey = keys[3], DocumentManager = documents });
+            list.AddImageCustomData(2, "third");
+            list.AddImageCustomData(4, "last");
 
             list.Discard("imageControl_0");
             Assert.False(documents.ContainsKey(keys[0]));
+            Assert.Equal("third", list.GetImageCustomData(1));
             Click(0);
             Ui.HoldKeys(Keys.Control);
             Click(2);
             Ui.HoldKeys(Keys.None);
             list.DiscardSelected();
             Assert.Equal(new[] { keys[2], keys[3] }, list.Items.Select(i => i.StorageKey));
+            Assert.Equal(new object[] { "third", "last" }, new[] { list.GetImageCustomData(0), list.GetImageCustomData(1) });
             Assert.False(documents.ContainsKey(keys[1]));
             Assert.True(documents.ContainsKey(keys[3]));
 

@@ -41,6 +41,7 @@ namespace BelreTo.Tests
             Assert.Equal(-1, list.ItemIndexOf("delta"));
             list.RemoveItem(0);
             Assert.Equal(new[] { "beta", "gamma" }, list.Items);
+            Assert.Equal(new[] { "beta" }, list.CheckedItems());
             Assert.Equal(-1, list.SelectedIndex);
 
             string clicked = null;
@@ -77,7 +78,8 @@ namespace BelreTo.Tests
         public void HeaderShiftsItemsAndLongListsScroll()
         {
             TwListBox list = new TwListBox { Size = new Size(200, 100), HeaderVisible = true, HeaderName = "Scanners" };
-            list.AddItem(Enumerable.Range(0, 20).Select(i => "item " + i).ToList());
+            list.AddItem(Enumerable.Range(0, 10).Select(i => "item " + i).ToList());
+            foreach (int i in Enumerable.Range(10, 10)) list.AddItem("item " + i);
             Ui.Paint(list).Dispose();
             Ui.Call(list, "OnMouseClick", Ui.Left(5, 35 + 5));
             Assert.Equal(0, list.SelectedIndex);

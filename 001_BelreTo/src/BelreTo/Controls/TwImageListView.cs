@@ -363,7 +363,7 @@ namespace BelreTo.Controls
 
                 DocumentManager.ExtractPage(
                     ((PdfImageInfo)imageInfo).FilePath, 
-                    "", 
+                    ((PdfImageInfo)imageInfo).PDFPassword, 
                     ((PdfImageInfo)imageInfo).PageNum, 
                     ((PdfImageInfo)imageInfo).PDFResolution);
             }
@@ -774,6 +774,7 @@ namespace BelreTo.Controls
             {
                 this.ImageSelect(senderControl.Parent, e);
                 this.RaiseDoubleClickEvent(senderControl.Parent, e);
+                this.RaiseEditClickEvent(senderControl.Parent);
             }
             else if (senderControl.Name.StartsWith("trashButton"))
             {
@@ -950,6 +951,7 @@ namespace BelreTo.Controls
 
             this.images.RemoveAt(pb.ImageIndex);
             this.imageCustomData.Remove(pb.ImageIndex);
+            this.imageCustomData.ShiftKeysDown(pb.ImageIndex);
             this.selectedItems.Clear();
             this.UpdateImageControls();
             this.Invalidate(false);
@@ -969,6 +971,7 @@ namespace BelreTo.Controls
 
                 this.images.RemoveAt(imageId);
                 this.imageCustomData.Remove(imageId);
+                this.imageCustomData.ShiftKeysDown(imageId);
             }
 
             this.selectedItems.Clear();
@@ -1144,6 +1147,17 @@ namespace BelreTo.Controls
 
                     h(imageId.ToString(), args);
                 }
+        }
+
+        private void RaiseEditClickEvent(object sender)
+        {
+            int imageId = ((TwImageBox)sender).ImageIndex;
+            EventHandler<TwImageEventArgs> h = (EventHandler<TwImageEventArgs>)this.itemEditEventDelegates[TwImageListView.itemEditEventKey];
+
+            if (h != null)
+            {
+                h(imageId.ToString(), new TwImageEventArgs(imageId, this.images[imageId].StorageKey, this.images[imageId].FilePath));
+            }
         }
 
         public void DiscardAll()

@@ -414,6 +414,7 @@ namespace BelreTo.Controls
     public void AddItem(string itemText)
     {
       itemList.Add(itemText);
+      UpdateScrollBar();
 
       if (!_isUpdating)
       {
@@ -523,6 +524,7 @@ namespace BelreTo.Controls
       {
         itemCheckDict.Remove(index);
       }
+      itemCheckDict.ShiftKeysDown(index);
     }
 
     protected override void OnMouseWheel(MouseEventArgs e)

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace BelreTo.Utils
@@ -100,6 +102,19 @@ namespace BelreTo.Utils
             {
                 image.Save(ms, ImageFormat.Png);
                 return ms.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Once the entry of a removed list position is gone, moves the entries of the later positions down by one,
+        /// so that each stays with its item.
+        /// </summary>
+        internal static void ShiftKeysDown<T>(this Dictionary<int, T> entries, int removedIndex)
+        {
+            foreach (int key in entries.Keys.Where(k => k > removedIndex).OrderBy(k => k).ToList())
+            {
+                entries[key - 1] = entries[key];
+                entries.Remove(key);
             }
         }
     }
