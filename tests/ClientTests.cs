@@ -198,6 +198,8 @@ namespace BelreTo.Tests
         public void WritesScanOptionsAndReadsAndWritesScannersIni()
         {
             string folder = Functions.profilelocation("");
+            frmMain form = new frmMain();
+            form.Show();
 
             threadexchange.scanner = "Flatbed";
             threadexchange.resolution = "300";
@@ -211,10 +213,13 @@ namespace BelreTo.Tests
             Assert.Contains("\nquality=60\n", text);
             Assert.EndsWith("settopmost=True\n", text);
             Assert.True(frmMain.settopmost);
+            Assert.True(Ui.Pump(() => form.TopMost));
             threadexchange.settopmost = "";
             new ScanOptions().WriteOptions();
             Assert.True(frmMain.settopmost);
             frmMain.settopmost = false;
+            Assert.True(Ui.Pump(() => !form.TopMost));
+            form.Close();
 
             string scanners = folder + "Scanners.ini";
             File.WriteAllText(scanners, "[SelectedScanner]\r\npagesizes=A4,Letter\r\nresolutions=150,300\r\n");

@@ -6,13 +6,14 @@ namespace TSscan_Client
 
     /// <summary>
     /// The client's main window. The client's parts report to it through communication, from any
-    /// thread; "scanningupdate" followed by a value shows the scanning progress.
+    /// thread; "scanningupdate" followed by a value shows the scanning progress. The window stays in front
+    /// while settopmost, set from the scan options, is true.
     /// </summary>
     public class frmMain : TwForm
     {
         private const string ScanningUpdate = "scanningupdate";
 
-        public static bool settopmost;
+        private static bool topMost;
         private static frmMain instance;
 
         private RegMon regMon;
@@ -27,15 +28,34 @@ namespace TSscan_Client
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            TopMost = topMost;
             regMon = new RegMon();
+        }
+
+        public static bool settopmost
+        {
+            get { return topMost; }
+            set
+            {
+                topMost = value;
+                OnWindow(form => form.TopMost = value);
+            }
         }
 
         public static void communication(string message)
         {
+            OnWindow(form => form.ShowMessage(message));
+        }
+
+        /// <summary>
+        /// Runs the action on the main window's thread, once the window is up.
+        /// </summary>
+        private static void OnWindow(Action<frmMain> action)
+        {
             frmMain form = instance;
             if (form != null && form.IsHandleCreated && !form.IsDisposed)
             {
-                form.BeginInvoke(new Action<string>(form.ShowMessage), message);
+                form.BeginInvoke(action, form);
             }
         }
 

@@ -24,7 +24,7 @@ namespace BelreTo.Controls {
             Point point = new Point(-1, -1);
             Control source = Control.FromHandle(m.HWnd);
             if (source != null) {
-                int lParam = m.LParam.ToInt32();
+                int lParam = unchecked((int)m.LParam.ToInt64()); // the low 32 bits: on 64-bit Windows ToInt32 throws past its range
                 Point screen = source.PointToScreen(new Point((short)(lParam & 0xFFFF), (short)(lParam >> 16)));
                 Point client = control.PointToClient(screen);
                 if (control.ClientRectangle.Contains(client)) {
