@@ -23,6 +23,7 @@ namespace BelreTo.Controls
 		private bool ButtonDownHover;
 
 		private ITwStyle style = new TwDefaultStyle();
+		private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
 		#endregion
 
 		private TextBox textBox = new TextBox();
@@ -164,11 +165,11 @@ namespace BelreTo.Controls
 		{
 			base.OnResize(e);
 			if (baseUpDownText != null) // Mono's base constructor already resizes
+				baseUpDownText.Location = new Point(baseUpDownText.Location.X, 6);
+			if (baseUpDownText != null && IsMono) // Mono lays out no hidden child and keeps an up-down at its font's height
 			{
-				// Mono lays out no hidden child and keeps an up-down at its font's height: follow the size here
 				baseUpDownButtons.Left = ClientSize.Width - baseUpDownButtons.Width;
 				baseUpDownText.Width = baseUpDownButtons.Left;
-				baseUpDownText.Location = new Point(baseUpDownText.Location.X, 6);
 				TwNumInputBoxNew_LocationChanged(baseUpDownText, e);
 			}
 			this.Height = TwUtil.GetDPIScaledValue(32);
@@ -269,7 +270,7 @@ namespace BelreTo.Controls
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
-			if (e.Button == MouseButtons.Left && Type.GetType("Mono.Runtime") != null) // Mono's UpDownBase raises no MouseClick
+			if (e.Button == MouseButtons.Left && IsMono) // Mono's UpDownBase raises no MouseClick
 				OnMouseClick(e);
 		}
 
