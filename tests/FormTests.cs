@@ -153,7 +153,7 @@ namespace BelreTo.Tests
     public class BorderlessFormTests
     {
         [Fact]
-        public void BlankAndSizableFormsAnswerEdgeHitTests()
+        public void SizableFormAnswersEdgeHitTests()
         {
             TwSizableForm sizable = new TwSizableForm { StartPosition = FormStartPosition.Manual, Location = new Point(40, 40), Size = new Size(200, 100) };
             sizable.Show();
