@@ -228,6 +228,16 @@ namespace BelreTo.Tests
             Ui.Call(box, "OnLeave", EventArgs.Empty);
             Assert.Equal(-5, box.Value);
             Assert.Equal("-5", Inner(box).Text);
+            Inner(box).Text = new string('9', 40);
+            Ui.Call(box, "OnLeave", EventArgs.Empty);
+            Assert.Equal(-5, box.Value);
+
+            Form host = Ui.Host(box);
+            int leaves = 0;
+            box.Leave += (s, e) => leaves++;
+            Ui.Call(host, "OnMouseEnter", EventArgs.Empty);
+            Assert.Equal(0, leaves);
+            host.Close();
         }
     }
 
@@ -239,13 +249,16 @@ namespace BelreTo.Tests
             TwNumInputBox box = new TwNumInputBox();
             TextBox inner = box.Controls.OfType<TextBox>().Single();
             int changes = 0;
-            box.OnValueChanged += (s, e) => changes++;
+            object sender = null;
+            box.OnValueChanged += (s, e) => { changes++; sender = s; };
             box.Value = 5;
+            Assert.Equal(0, changes);
             Ui.Call(box, "OnMouseWheel", Ui.Mouse(MouseButtons.None, 0, 0, 120));
             Assert.Equal(6, box.Value);
             Ui.Call(inner, "OnMouseWheel", Ui.Mouse(MouseButtons.None, 0, 0, -120));
             Assert.Equal(5, box.Value);
-            Assert.Equal(3, changes);
+            Assert.Equal(2, changes);
+            Assert.Same(box, sender);
             inner.Text = "abc";
             int parsed;
             Assert.True(int.TryParse(inner.Text, out parsed));
@@ -286,6 +299,9 @@ namespace BelreTo.Tests
             combo.Items.AddRange(new object[] { "A4", "Letter" });
             combo.SelectedIndex = 1;
             Assert.Equal("Letter", combo.PromptText);
+            combo.Items.Add(300);
+            combo.SelectedIndex = 2;
+            Assert.Equal("300", combo.PromptText);
 
             using (Bitmap bmp = new Bitmap(100, 20))
             using (Graphics g = Graphics.FromImage(bmp))

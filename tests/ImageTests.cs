@@ -131,6 +131,11 @@ namespace BelreTo.Tests
             Assert.Equal("history", list.GetImageCustomData(0));
             list.MoveLeft("imageControl_0");
             Assert.Equal(first, list.Items[0].StorageKey);
+            Click(1);
+            list.MoveRight("imageControl_0");
+            Assert.Equal(new[] { 0 }, Selected());
+            list.MoveLeft("imageControl_1");
+            Assert.Equal(new[] { 1 }, Selected());
 
             TwImageEventArgs edited = null, editClicked = null;
             list.OnItemDoubleClick += (s, e) => edited = e;
@@ -188,6 +193,11 @@ namespace BelreTo.Tests
             Assert.Equal(scroll.Maximum - scroll.LargeChange, scroll.Value);
             Ui.Call(list, "OnMouseWheel", Ui.Mouse(MouseButtons.None, 0, 0, 120));
             Assert.Equal(scroll.Maximum - 2 * scroll.LargeChange, scroll.Value);
+
+            Ui.Get<List<int>>(list, "selectedItems").AddRange(Enumerable.Range(2, 8));
+            list.DiscardSelected();
+            Assert.Equal(0, scroll.Value);
+            Assert.Equal(2, list.Controls.Cast<Control>().Single(c => c.Name.StartsWith("imageControl_") && list.GetImageId(c.Name) == 0).Left);
         }
     }
 

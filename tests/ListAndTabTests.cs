@@ -94,6 +94,9 @@ namespace BelreTo.Tests
 
             list.AddItem(new List<string> { new string('w', 200) });
             Assert.True(Ui.Get<HScrollBar>(list, "hScroll").Enabled);
+
+            while (list.Items.Length > 2) list.RemoveItem(list.Items.Length - 1);
+            Assert.Equal(0, scroll.Value);
         }
     }
 
@@ -136,11 +139,20 @@ namespace BelreTo.Tests
             Message click = MouseMessage(tabs, WM_LBUTTONDOWN, onButton);
             Assert.False(filter.PreFilterMessage(ref click));
             Assert.Equal("save", clicked);
+            tabs.Width = 300;
+            Ui.Paint(tabs).Dispose();
+            clicked = null;
+            Message moved = MouseMessage(tabs, WM_LBUTTONDOWN, new Point(tabs.Width - 30, 20));
+            filter.PreFilterMessage(ref moved);
+            Assert.Equal("save", clicked);
 
             tabs.RemoveTabPage("Second");
             Assert.Equal(1, tabs.TabCount);
+            Size itemSize = tabs.ItemSize;
             tabs.ShowTabItems = false;
             Assert.Equal(new Size(0, 1), tabs.ItemSize);
+            tabs.ShowTabItems = true;
+            Assert.Equal(itemSize, tabs.ItemSize);
             host.Close();
         }
     }
@@ -160,6 +172,7 @@ namespace BelreTo.Tests
 
             List<string> clicked = new List<string>();
             tabs.OnItemClick += (s, e) => clicked.Add((string)s);
+            Assert.Equal("Options", sideBar.Controls["sideButtonoptions"].Text);
             Ui.Call(sideBar.Controls["sideButtonoptions"], "OnClick", EventArgs.Empty);
             Assert.Equal(1, tabs.SelectedIndex);
             Ui.Call(sideBar.Controls["sideBottomButtonHelp"], "OnClick", EventArgs.Empty);

@@ -9,9 +9,12 @@ namespace TSscan_Client
 
         public RegMon()
         {
-            if (Registry.CurrentUser.OpenSubKey("Software\\QuaroRio\\TSScan\\TwainProgress", true) == null)
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\QuaroRio\\TSScan\\TwainProgress", true))
             {
-                Registry.CurrentUser.CreateSubKey("Software\\QuaroRio\\TSScan\\TwainProgress");
+                if (key == null)
+                {
+                    Registry.CurrentUser.CreateSubKey("Software\\QuaroRio\\TSScan\\TwainProgress").Close();
+                }
             }
             TwainRegistryChange.RegChanged += TwainRegistryChange_Check;
             TwainRegistryChange.Start();

@@ -55,6 +55,7 @@ namespace TSscan_Client
             catch (Exception ex)
             {
                 ZalvaTra.Instance.Debug("Exceptin in write options to ini file, message: " + ex.Message, LogLevel.INFO);
+                throw;
             }
         }
 

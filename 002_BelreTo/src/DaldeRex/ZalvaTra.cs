@@ -32,9 +32,12 @@ namespace DaldeRex
         {
             get
             {
-                if (_instance == null)
+                lock (logWriteLock)
                 {
-                    _instance = new ZalvaTra();
+                    if (_instance == null)
+                    {
+                        _instance = new ZalvaTra();
+                    }
                 }
                 return _instance;
             }
@@ -309,6 +312,9 @@ namespace DaldeRex
         }
         private static string Encrypt(string toEncrypt)
         {
+            // one block of the 5120-bit key holds 598 bytes at most, 199 characters: a longer line goes in blocks, one a line
+            if (toEncrypt.Length > 199)
+                return Encrypt(toEncrypt.Substring(0, 199)) + Environment.NewLine + Encrypt(toEncrypt.Substring(199));
 
             string publicKeyxml = @"<RSAKeyValue><Modulus>4P7ckXZ5aL9rNocH2K62nR9aDVTipkhZu3WpvsiDSji3NaASWCx03Et5Peu16rNDWKZ4VRWyoEAFSppqhgtOHXL3NTWgeMuznyF2j+PITcZMHMHMtrfkOLt+u7zhP5gHAdOa/LtkqzA03DgVyFRFcIJLo7s10faIy1fUI5HoeFg9mw3JmmH5X0jkOOlB6dCuNjI28azm2VnZJkkVaJHB3gtL6xCpXrENJu1rjGofbiAMutMx4FIXVa9lOznPBi4xD3NUZeJXiakhKdpVo6vI34CHgV4D/VTIJwa0Q4I1jlg7+3zH9aqrpnku6+0nlSQmATWN61Oz3IykK7rbWUZsGQiYg7MfLbmnC6z1VnniIdXjNLkq0d/tSDiMkeEc64rG6ISLSchSDrYEY8TH4pd2+6Jj+4ZGSboSpmHzPBtAcHoLoMucI3HS14u9YE3fG3R4bs0tU2MGaGasdb9jkWDECxjkGfpRdkJlrKL3i7ygpFxf4vpppkzv9tWs6Y4w87qSUNIY+1jVW7/mGVYDHVhcYvD2f2AEgY6aArc0iDyEvo8NqgeA+zZWSWjDedAcdmYwSlE1Az1/lPaQFbaBrLKdcQjaDvTmphX7dxv65ypyYDu0KG4REN6Hwn0a6Bs+7dCC6qw/DDu3b8alcgJlybXnv2bxsLG5o12kmtN+eEPef2aKuoIZoa5ixnw+Bgx+FsQDphOYFp8enNVLTjsrp6Vy3edFKTcFSkOFiLryBSYbE9uutjvp2sgN/80PIgk1oAuf65Yo+zb157Db2SsU4Tp+qW3LFa1sRpBZAxNvKs+uxupQxKYGEviQkNJ64m70lkupoq6ed0fJlfxmcRdvPLwfCQ==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
             var bytesToEncrypt = System.Text.Encoding.UTF8.GetBytes(toEncrypt);
@@ -395,7 +401,7 @@ namespace DaldeRex
                     outF = File.AppendText(fileName);
                     string sgeverity = string.Format("{0,-8}", "[" + LogLevelToString(logLevel) + "]");
                     var sProcessID = string.Format("{0,-8}", "[" + Process.GetCurrentProcess().Id + "]");
-                    var formatedMessage = dateIs.ToString("dd/MM/yyyy hh:mm:ss.ffff") + " " + sProcessID + sgeverity +
+                    var formatedMessage = dateIs.ToString("dd/MM/yyyy HH:mm:ss.ffff") + " " + sProcessID + sgeverity +
                                              "[" + module + "] -> " + message + GetThreadInfo();
 
                     if (!_Settings.IsDebug && !isDebug && !_Settings.IsValidKey)
@@ -572,6 +578,7 @@ namespace DaldeRex
             try
             {
                 String[] allfiles = System.IO.Directory.GetFiles(LogsDirectory, pattern);
+                allfiles = Array.FindAll(allfiles, f => f.EndsWith(".dbg.log") == pattern.EndsWith(".dbg.log")); // "-*.log" matches debug logs too
                 DateTime[] LastAccessDates = new DateTime[allfiles.Length];
                 for (int i = 0; i < allfiles.Length; i++)
                 {

@@ -12,7 +12,7 @@ namespace TSScanDVC
     public interface IWTSListenerCallback
     {
         [DispId(1)]
-        void OnNewChannelConnection([In][MarshalAs(UnmanagedType.Interface)] IWTSVirtualChannel pChannel, [In][MarshalAs(UnmanagedType.BStr)] String upnPtr, [MarshalAs(UnmanagedType.I1)] out bool pbAccept, [MarshalAs(UnmanagedType.Interface)] out IWTSVirtualChannelCallback ppCallback);
+        void OnNewChannelConnection([In][MarshalAs(UnmanagedType.Interface)] IWTSVirtualChannel pChannel, [In][MarshalAs(UnmanagedType.BStr)] String upnPtr, [MarshalAs(UnmanagedType.Bool)] out bool pbAccept, [MarshalAs(UnmanagedType.Interface)] out IWTSVirtualChannelCallback ppCallback);
     }
 
     [Guid("A1230206-9a39-4d58-8674-cdb4dff4e73b")]
@@ -20,7 +20,7 @@ namespace TSScanDVC
     public interface IWTSListener
     {
         [DispId(1)]
-        void GetConfiguration([Out] IPropertyBag channelName);
+        void GetConfiguration([Out, MarshalAs(UnmanagedType.Interface)] out IPropertyBag channelName);
     }
 
 
@@ -74,8 +74,8 @@ namespace TSScanDVC
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPropertyBag
     {
-        void Write([In] IntPtr propName, [In] ref object ptrVar);
         void Read([In] IntPtr propName, [Out] out object ptrVar, int errorLog);
+        void Write([In] IntPtr propName, [In] ref object ptrVar);
     }
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]

@@ -61,7 +61,7 @@ namespace BelreTo.Controls
             this.Margin = new Padding(0);
             DefaultFontSize = 14f;
             this.BackColor = style.GetControlForeColor();
-            this.ItemSize = DefaultItemSize;
+            base.ItemSize = DefaultItemSize;
         }
 
         private void InitializeComponent()
@@ -201,10 +201,10 @@ namespace BelreTo.Controls
         {
             if (!showTabs)
             {
-                ItemSize = new Size(0, 1);
+                base.ItemSize = new Size(0, 1);
                 return;
             }
-            ItemSize = DefaultItemSize;
+            base.ItemSize = DefaultItemSize;
         }
 
         internal void DrawControl(Graphics g)
@@ -275,6 +275,7 @@ namespace BelreTo.Controls
 
                 if (headerItemMouseOver == nIndex)
                 {
+                    pen.Dispose();
                     pen = new Pen(Color.Gray, 2f);
                 }
                 switch (this.Alignment)
@@ -297,8 +298,12 @@ namespace BelreTo.Controls
             Font tabFont = new System.Drawing.Font(style.GetFontFamily(), TwUtil.GetDPIScaledValue((int)DefaultFontSize), System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
             if (!tabFont.Equals(Font)) // Mono repaints on every Font set, even of an equal font
                 Font = tabFont;
+            else
+                tabFont.Dispose();
 
             g.DrawString(tabPage.Text, Font, b, tabTextArea, stringFormat);
+            b.Dispose();
+            stringFormat.Dispose();
 
             if (nIndex == 0)
             {
@@ -317,6 +322,7 @@ namespace BelreTo.Controls
                     pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
                     pen.DashPattern = new float[] { 0.5f, 1.5f };
                     g.DrawRectangle(pen, focusBounds);
+                    pen.Dispose();
                 }
             }
             #endregion
@@ -330,15 +336,15 @@ namespace BelreTo.Controls
             {
                 Bitmap image = topMenuButtons[key];
 
-                if (!topMenuButtonsPositions.ContainsKey(key))
-                    topMenuButtonsPositions.Add(key, bounds);
+                topMenuButtonsPositions[key] = bounds;
 
                 g.DrawImage(image, bounds);
 
                 if (topMenuMouseOver == key)
                 {
                     Rectangle antialiasRectangle = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height - TwUtil.GetDPIScaledValue(6));
-                    g.DrawRectangle(new Pen(Color.Gray, 1.6f), antialiasRectangle);
+                    using (Pen pen = new Pen(Color.Gray, 1.6f))
+                        g.DrawRectangle(pen, antialiasRectangle);
                 }
                 bounds.X -= 42;
             }
@@ -423,7 +429,7 @@ namespace BelreTo.Controls
                 {
                     Rectangle rec = topMenuButtonsPositions[key];
 
-                    if (rec.Height < point.Y)
+                    if (rec.Bottom < point.Y)
                     {
                         if (topMenuMouseOver.Length > 0)
                         {

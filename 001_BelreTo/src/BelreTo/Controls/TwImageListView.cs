@@ -340,6 +340,7 @@ namespace BelreTo.Controls
             catch (System.Runtime.InteropServices.COMException ce)
             {
                 Console.WriteLine("COM Exception caught: " + ce.Message);
+                return;
             }
 
             si = new StorageItem(DocumentManager, storageKey, thumbnailImage);
@@ -556,9 +557,10 @@ namespace BelreTo.Controls
                 this.horizontalScrollBar.Visible = false;
             }
 
-            if (this.images.Count == 0)
+            if (this.images.Count <= imagesPerView)
             {
                 this.horizontalScrollBar.Value = 0;
+                imageIndex = xOffset = 0;
             }
 
             foreach (TwImageBox pb in this.imageBoxQueue)
@@ -1023,6 +1025,12 @@ namespace BelreTo.Controls
                 {
                     this.selectedItems.Remove(imageId);
                 }
+                // a selected neighbour stays selected at its new place
+                int neighbour = this.selectedItems.IndexOf(imageId - 1);
+                if (neighbour >= 0)
+                {
+                    this.selectedItems[neighbour] = imageId;
+                }
 
                 this.UpdateImageControls();
                 this.Invalidate(false);
@@ -1089,6 +1097,12 @@ namespace BelreTo.Controls
                 if (this.selectedItems.Contains(imageId))
                 {
                     this.selectedItems.Remove(imageId);
+                }
+                // a selected neighbour stays selected at its new place
+                int neighbour = this.selectedItems.IndexOf(imageId + 1);
+                if (neighbour >= 0)
+                {
+                    this.selectedItems[neighbour] = imageId;
                 }
 
                 this.UpdateImageControls();

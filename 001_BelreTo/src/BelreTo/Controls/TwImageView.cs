@@ -123,7 +123,9 @@ namespace BelreTo.Controls {
         /// </summary>
         public void ResetToOriginal() {
             this.originalImage.Position = 0;
-            LoadImage(Image.FromStream(originalImage));
+            using (Image original = Image.FromStream(originalImage)) // LoadImage closes the stream the image reads from
+            using (Image copy = new Bitmap(original))
+                LoadImage(copy);
         }
         /// <summary>
         /// Returns the saved, original image.
@@ -169,8 +171,8 @@ namespace BelreTo.Controls {
         /// <param name="newWidth">Pixel width to set the image to.</param>
         /// <param name="newHeight">Pixel height to set the image to.</param>
         public void ResizeImage(int newWidth, int newHeight) {
-            Image finished = TwUtil.ResizeBitmap((Bitmap)this.PreviewImage, newWidth, newHeight);
-            this.LoadImage(finished);
+            using (Image finished = TwUtil.ResizeBitmap((Bitmap)this.PreviewImage, newWidth, newHeight))
+                this.LoadImage(finished);
             EventHandler handler = (EventHandler)this.imageResizeEventDelegates[imageResizeEventKey];
             if (handler != null) handler(this, new EventArgs());
         }
@@ -187,7 +189,7 @@ namespace BelreTo.Controls {
             imageToEdit.SelectionMouseButton = MouseButtons.Right;
             imageToEdit.BackgroundImageLayout = ImageLayout.Stretch;
             imageToEdit.Size = image.Size;
-            imageToEdit.BackgroundImage = TwUtil.Indexed2Image((Image)image.Clone(), PixelFormat.Format32bppArgb);            
+            imageToEdit.BackgroundImage = TwUtil.Indexed2Image(image, PixelFormat.Format32bppArgb);            
             imageToEdit.MouseWheel += ImageToEdit_MouseWheel;
             imageToEdit.MouseMove += ImageToEdit_MouseMove;
             imageToEdit.MouseDown += ImageToEdit_MouseDown;
@@ -211,8 +213,8 @@ namespace BelreTo.Controls {
             if (UseCensorTool && e.Button == MouseButtons.Left) {
                 var startPoint = this.GetZoomedPoint(PreviewImage.Size, this.brushDownLocation);
                 var endPoint = this.GetZoomedPoint(PreviewImage.Size, this.imageToEdit.PointToClient(Cursor.Position));
-                var g = Graphics.FromImage(this.PreviewImage);
-                DrawRectangle(g, PreviewImage.Size, startPoint, endPoint);
+                using (var g = Graphics.FromImage(this.PreviewImage))
+                    DrawRectangle(g, PreviewImage.Size, startPoint, endPoint);
                 RaiseDrawRectEvent();
                 this.isCensorActive = false;
             } else if(!UseCensorTool) {                
@@ -256,11 +258,10 @@ namespace BelreTo.Controls {
         }
 
         public Bitmap DrawRectangle(KeyValuePair<Point, Point> data, Bitmap dest) {
-            Graphics g = null;
             if (dest != null) {
-                g = Graphics.FromImage(dest);
+                using (Graphics g = Graphics.FromImage(dest))
+                    DrawRectangle(g, dest.Size, data.Key, data.Value);
             }
-            DrawRectangle(g, dest.Size, data.Key, data.Value);
             GC.Collect();
             return dest;
         }
@@ -274,6 +275,7 @@ namespace BelreTo.Controls {
             rect.Location = new Point(Math.Min(startPoint.X, endPoint.X), Math.Min(startPoint.Y, endPoint.Y));
             rect.Size = new System.Drawing.Size(Math.Abs(startPoint.X - endPoint.X), Math.Abs(startPoint.Y - endPoint.Y));
             g.FillRectangle(Brush, rect);
+            Brush.Dispose();
         }
 
         private Point GetZoomedPoint(Size originalSize, Point point) {
@@ -292,7 +294,8 @@ namespace BelreTo.Controls {
         }
         public void CropImage(RectangleF rectangle) {
             this.imageToEdit.ClearSelection();
-            this.LoadImage(((Bitmap)this.PreviewImage).Clone(rectangle, PixelFormat.Format32bppArgb));
+            using (Image cropped = ((Bitmap)this.PreviewImage).Clone(rectangle, PixelFormat.Format32bppArgb))
+                this.LoadImage(cropped);
             CenterImageControl();
         }
         // When crop item is clicked in context menu

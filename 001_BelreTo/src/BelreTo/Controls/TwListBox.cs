@@ -596,7 +596,7 @@ namespace BelreTo.Controls
         {
           hScroll.Location = new Point(0, this.Height - hScroll.Height - BOTTOM_MENU_OFFSET);
         }
-        hScroll.Maximum = maxOverflow/10;
+        hScroll.Maximum = (maxOverflow + HSCROLL_STEP - 1) / HSCROLL_STEP;
         hScroll.Minimum = 0;
         hScroll.LargeChange = 1;
         hScroll.Visible = true;
@@ -606,6 +606,7 @@ namespace BelreTo.Controls
       {
         hScroll.Visible = false;
         hScroll.Enabled = false;
+        hScroll.Value = 0;
       }
     }
 
@@ -638,6 +639,7 @@ namespace BelreTo.Controls
       {
         vScroll.Visible = false;
         vScroll.Enabled = false;
+        vScroll.Value = 0;
       }
     }
 

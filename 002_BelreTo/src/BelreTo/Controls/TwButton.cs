@@ -89,6 +89,8 @@ namespace BelreTo.Controls
 
         private void InitializeBorderBrush()
         {
+            if (borderBrush != null)
+                borderBrush.Dispose();
             if (confirmButtonStyle)
             {
                 borderBrush = new SolidBrush(Color.DarkSlateBlue);
@@ -97,6 +99,13 @@ namespace BelreTo.Controls
             {
                 borderBrush = new SolidBrush(TwStyle.GetControlBorderDarkColor());
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && borderBrush != null)
+                borderBrush.Dispose();
+            base.Dispose(disposing);
         }
 
         internal void SetTwStyle(ITwStyle twStyle)

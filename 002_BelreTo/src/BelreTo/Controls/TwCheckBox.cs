@@ -213,11 +213,7 @@ namespace BelreTo.Controls
             g.PageUnit = GraphicsUnit.Pixel;
 
             Size sz = TextRenderer.MeasureText(g, text, this.Font);
-            SolidBrush textBrush = new SolidBrush(Color.Black);
-            if (!this.Enabled)
-            {
-                textBrush = new SolidBrush(Color.Gray);
-            }
+            SolidBrush textBrush = new SolidBrush(this.Enabled ? Color.Black : Color.Gray);
             float textOffsetY = (Height / 2) - (sz.Height / 2) + 1;
             g.DrawString(text, Font, textBrush, TextOffsetX, textOffsetY, format);
 
@@ -233,6 +229,7 @@ namespace BelreTo.Controls
                 dashLine.Dispose();
             }
             textBrush.Dispose();
+            format.Dispose();
         }
 
         private Color GetCheckBoxColor()
@@ -281,8 +278,9 @@ namespace BelreTo.Controls
             Graphics g = e.Graphics;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             int y = ((Height / 2) - BoxHeight / 2);
-            g.DrawImage(GetCheckedImage(), y, y, TwUtil.GetDPIScaledValue(GetCheckedImage().Width),
-                TwUtil.GetDPIScaledValue(GetCheckedImage().Height));
+            using (Image checkedImage = GetCheckedImage())
+                g.DrawImage(checkedImage, y, y, TwUtil.GetDPIScaledValue(checkedImage.Width),
+                    TwUtil.GetDPIScaledValue(checkedImage.Height));
 
             if (mouseOver && !mousePressed)
             {

@@ -178,7 +178,7 @@ namespace BelreTo.Controls
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             this.drawPrompt = !(this.SelectedIndex == -1);
-            this.PromptText = (string)SelectedItem;
+            this.PromptText = this.GetItemText(SelectedItem);
             base.OnSelectedIndexChanged(e);
             this.Invalidate();
         }
@@ -245,7 +245,8 @@ namespace BelreTo.Controls
             int itemHeight = GetPreferredSize(Size.Empty).Height;
             if (ItemHeight != itemHeight) // Mono's setter repaints at once, which would call this again
                 ItemHeight = itemHeight;
-            e.Graphics.DrawImage(TALBEVANResources.DropDownArrow, this.Width - 20, (this.Height / 2) - 6);
+            using (Bitmap arrow = TALBEVANResources.DropDownArrow)
+                e.Graphics.DrawImage(arrow, this.Width - 20, (this.Height / 2) - 6);
 
             if (this.DropDownStyle != ComboBoxStyle.Simple)
             {

@@ -44,7 +44,7 @@ namespace BelreTo.Controls
             get { return length; }
             set
             {
-                length = TwUtil.GetDPIScaledValue(value);
+                length = value;
                 if (DesignMode)
                 {
                     this.PerformLayout();
@@ -73,11 +73,11 @@ namespace BelreTo.Controls
         {
             if (orientation == TALBEVANOrientation.Horizontal)
             {
-                this.Size = new Size(Length, Thickness);
+                this.Size = new Size(TwUtil.GetDPIScaledValue(Length), Thickness);
             }
             else
             {
-                this.Size = new Size(Thickness, Length);
+                this.Size = new Size(Thickness, TwUtil.GetDPIScaledValue(Length));
             }
         }
 

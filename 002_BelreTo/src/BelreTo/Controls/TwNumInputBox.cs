@@ -18,7 +18,7 @@ namespace BelreTo.Controls
 		private const int ButtonWidth = 12;
 		private const int ButtonOffset = 4;
 
-		private bool enabledEvents;
+		private bool enabledEvents = true;
 
 		private Rectangle ButtonUpRect;
 		private Rectangle ButtonDownRect;
@@ -95,6 +95,7 @@ namespace BelreTo.Controls
 		{
 			base.OnHandleCreated(e);
 
+			this.Parent.MouseEnter -= new EventHandler(Parent_MouseEnter);
 			this.Parent.MouseEnter += new EventHandler(Parent_MouseEnter);
 
 			this.SetTextBoxLocationSize();
@@ -132,7 +133,7 @@ namespace BelreTo.Controls
 				EventHandler eh = (EventHandler)this.valueChangedEventDelegates[valueChangedEventKey];
 				if (eh != null)
 				{
-					eh("", e);
+					eh(this, e);
 				}
 			}
 		}
@@ -260,9 +261,10 @@ namespace BelreTo.Controls
 		public void SetValue(int newValue)
 		{
 
+			bool events = this.enabledEvents; // a nested call, from TextChanged, keeps the outer call's events off
 			this.enabledEvents = false;
 			this.textBox.Text = newValue.ToString();
-			this.enabledEvents = true;
+			this.enabledEvents = events;
 
 			this.textBox.Invalidate();
 			this.Invalidate();
@@ -363,7 +365,6 @@ namespace BelreTo.Controls
 		private void Parent_MouseEnter(object sender, EventArgs e)
 		{
 			this.UpdateMouse();
-			base.OnLeave(e);
 		}
 
 		protected override void OnLeave(EventArgs e)
@@ -387,7 +388,6 @@ namespace BelreTo.Controls
 		private void TextBox_MouseEnter(object sender, EventArgs e)
 		{
 			this.UpdateMouse();
-			base.OnLostFocus(e);
 		}
 
 		private void buttonUp_MouseMove(object sender, MouseEventArgs e)

@@ -111,8 +111,7 @@ namespace BelreTo.Controls
             if (IsValidFormat())
             {
                 decimal val = Value;
-                decimal.TryParse(textBox.Text, out val);
-                if (val >= Minimum && val <= Maximum)
+                if (decimal.TryParse(textBox.Text, out val) && val >= Minimum && val <= Maximum)
                     Value = val;
 
                 textBox.Text = this.Value.ToString();
@@ -152,7 +151,9 @@ namespace BelreTo.Controls
 		protected override void OnHandleCreated(EventArgs e)
 		{
 			base.OnHandleCreated(e);
+			this.Parent.MouseEnter -= new EventHandler(Parent_MouseEnter);
 			this.Parent.MouseEnter += new EventHandler(Parent_MouseEnter);
+			this.textBox.MouseEnter -= new EventHandler(Parent_MouseEnter);
 			this.textBox.MouseEnter += new EventHandler(Parent_MouseEnter);
 		}
 		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
@@ -304,7 +305,6 @@ namespace BelreTo.Controls
 		private void Parent_MouseEnter(object sender, EventArgs e)
 		{
 			this.UpdateMouse();
-			base.OnLeave(e);
 		}
 		protected override void OnLeave(EventArgs e)
 		{
@@ -325,7 +325,6 @@ namespace BelreTo.Controls
 		private void TextBox_MouseEnter(object sender, EventArgs e)
 		{
 			UpdateMouse();
-			base.OnLostFocus(e);
 		}
 	}
 }

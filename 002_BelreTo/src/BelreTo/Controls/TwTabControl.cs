@@ -160,7 +160,7 @@ namespace BelreTo.Controls
         {
             base.DestroyHandle();
 
-            if (Parent != null) // Mono has already taken the control from its parent when a closing form disposes it
+            if (Parent != null) // a control taken from its parent has none (Mono takes it when a closing form disposes it)
                 Parent.Controls.Remove(mainPanel);
         }
 
@@ -246,7 +246,7 @@ namespace BelreTo.Controls
             newButton.MouseMove += new MouseEventHandler(Button_MouseMove);
             newButton.MouseLeave += new EventHandler(Button_MouseLeave);
 
-            newButton.Text = tabPage.Name;
+            newButton.Text = tabPage.Text;
             mainPanel.Controls.Add(newButton);
         }
 
@@ -477,7 +477,11 @@ namespace BelreTo.Controls
                 this.Location = loc;
             }
 
-            mainPanel.Region = new Region(GetMainPanelRegion());
+            Region oldRegion = mainPanel.Region;
+            using (GraphicsPath path = GetMainPanelRegion())
+                mainPanel.Region = new Region(path);
+            if (oldRegion != null)
+                oldRegion.Dispose();
             UpdateBottomButtonsLocation();
         }
 

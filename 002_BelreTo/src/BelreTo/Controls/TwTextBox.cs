@@ -232,7 +232,10 @@ namespace BelreTo.Controls
             textBox.Width = this.Width - 16 - TwUtil.GetDPIScaledValue(5);          
             float sz = ((this.Height - TwUtil.GetDPIScaledValue(4)) * textBox.Font.Size) / (textBox.Size.Height);
             sz = (float)(Math.Round((double)(sz * 0.6f * 2), MidpointRounding.AwayFromZero) / 2);
+            Font oldFont = textBox.Font;
             textBox.Font = new Font(Font.FontFamily, sz, Font.Style);
+            if (oldFont != Font) // the control's own font may be shared with the inner box
+                oldFont.Dispose();
             int yPos = (this.Height - textBox.Height) / 2;
             textBox.Location = new Point(8, yPos + 1);
             textBox.Refresh();

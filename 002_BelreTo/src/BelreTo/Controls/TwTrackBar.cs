@@ -242,7 +242,7 @@ namespace BelreTo.Controls
             {
                 Point customScreenC = e.Location;
                 int xPos = customScreenC.X;
-                float avgForWidth = (float)(maxValue - minValue) / (Width - 5 - HorizontalOffset);
+                float avgForWidth = (float)(maxValue - minValue) / (Width - TwUtil.GetDPIScaledValue(HorizontalOffset) * 2);
                 Value = (int)(xPos * avgForWidth + minValue);
 
                 if (Value <= minValue)
@@ -344,7 +344,8 @@ namespace BelreTo.Controls
 
         private Rectangle GetTrackPointerRectangle()
         {
-            return new Rectangle(GetTrackPointerPosition(), GetTrackPointerImage().Size);
+            using (Image image = GetTrackPointerImage())
+                return new Rectangle(GetTrackPointerPosition(), new Size(TwUtil.GetDPIScaledValue(image.Width), TwUtil.GetDPIScaledValue(image.Height)));
         }
 
         private Point GetTrackPointerPosition()

@@ -140,12 +140,12 @@ namespace BelreTo.Forms
             {
             }
 
-            else if (m.Msg == WM_NCHITTEST || (WM_MOUSEMOVE == m.Msg))
+            else if (m.Msg == WM_NCHITTEST)
             {
                 if (IsFixedDialog() == false)
                 {
                     Size formSize = Size;
-                    Point screenPoint = new Point(m.LParam.ToInt32());
+                    Point screenPoint = new Point(unchecked((int)m.LParam.ToInt64()));
                     Point clientPoint = PointToClient(screenPoint);
 
                     int x = clientPoint.X,
@@ -202,7 +202,8 @@ namespace BelreTo.Forms
 
             e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             e.Graphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
-            e.Graphics.FillRectangle(Brushes.Red, 0, 0, Width, Height);
+            using (Brush back = new SolidBrush(BackColor))
+                e.Graphics.FillRectangle(back, 0, 0, Width, Height);
 
             using (Pen borderPen = new Pen(style.GetControlHighlightColor(), 3))
             {

@@ -52,11 +52,11 @@ namespace BelreTo.Forms
         /// the dialog result when available; returns Cancel if even the
         /// native call fails (we never want to crash the app for a UI bug).
         /// </summary>
-        private static DialogResult ShowNativeFallback(string message, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        private static DialogResult ShowNativeFallback(string message, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defButton = MessageBoxDefaultButton.Button1)
         {
             try
             {
-                return MessageBox.Show(message, caption ?? "", buttons, icon);
+                return MessageBox.Show(message, caption ?? "", buttons, icon, defButton);
             }
             catch
             {
@@ -99,6 +99,8 @@ namespace BelreTo.Forms
         {
             try
             {
+                if (buttons == MessageBoxButtons.YesNoCancel || buttons == MessageBoxButtons.AbortRetryIgnore) // the themed dialog has two buttons at most
+                    return ShowNativeFallback(message, caption, buttons, icon);
                 TwMessageBoxForm msgForm = CreateMessageBoxForm();
                 msgForm.Text = caption;
                 msgForm.Message = message;
@@ -125,16 +127,19 @@ namespace BelreTo.Forms
         {
             try
             {
+                if (buttons == MessageBoxButtons.YesNoCancel || buttons == MessageBoxButtons.AbortRetryIgnore) // the themed dialog has two buttons at most
+                    return ShowNativeFallback(message, title, buttons, icon, defButton);
                 TwMessageBoxForm msgForm = CreateMessageBoxForm();
                 msgForm.Text = title;
                 msgForm.Message = message;
                 msgForm.Buttons = buttons;
                 msgForm.MessageIcon = GetIcon(icon);
+                msgForm.DefaultButton = defButton;
                 return ShowInFront(null, msgForm);
             }
             catch (Exception)
             {
-                return ShowNativeFallback(message, title, buttons, icon);
+                return ShowNativeFallback(message, title, buttons, icon, defButton);
             }
         }
 
@@ -222,6 +227,7 @@ namespace BelreTo.Forms
                 }
             }
 
+            twForm.Dispose();
             return ret;
         }
     }

@@ -27,10 +27,11 @@ namespace BelreTo.Forms
         public Bitmap MessageIcon { get; internal set; }
         public string Message { get; internal set; }
         public MessageBoxButtons Buttons { get; internal set; }
+        public MessageBoxDefaultButton DefaultButton { get; internal set; }
 
         /// <summary>
         /// These are the results returned by the two click handlers; they start as OK/Cancel, and
-        /// ConfigureButtons switches them to Yes/No or Retry/Cancel.
+        /// ConfigureButtons switches them to Yes/No or Retry/Cancel where those are asked for.
         /// </summary>
         private DialogResult dialogResultNO = DialogResult.Cancel;
         private DialogResult dialogResultOK = DialogResult.OK;
@@ -88,6 +89,10 @@ namespace BelreTo.Forms
             // form is centered only after its final size is known.
             totalBtnWidth = ConfigureButtons();
             CalculateSize(totalBtnWidth);
+            // Button1 is the confirm button, added last; Button2 the one added before it
+            int defaultIndex = buttonFlowPanel.Controls.Count - 1 - (int)DefaultButton / (int)MessageBoxDefaultButton.Button2;
+            if (defaultIndex >= 0)
+                ActiveControl = buttonFlowPanel.Controls[defaultIndex];
 
             CenterToScreen();
 
@@ -149,9 +154,9 @@ namespace BelreTo.Forms
                 // button gives (10 + 75 + 10) * 2 = 190, using the second button's width for both.
                 totWidth += (space + btn2.Width + space) * 2; // NO button & OK button width calculation
             }
-            else if (Buttons == MessageBoxButtons.RetryCancel)
+            else if (Buttons == MessageBoxButtons.RetryCancel || Buttons == MessageBoxButtons.OKCancel)
             {
-                dialogResultOK = DialogResult.Retry;
+                dialogResultOK = Buttons == MessageBoxButtons.OKCancel ? DialogResult.OK : DialogResult.Retry;
                 dialogResultNO = DialogResult.Cancel;
 
                 TwButton btn1 = new TwButton();
@@ -165,18 +170,18 @@ namespace BelreTo.Forms
 
                 TwButton btn2 = new TwButton();
                 btn2.SetTwStyle(Style);
-                btn2.Text = TALBEVANResources.MessageBoxButtonRetry;
+                btn2.Text = Buttons == MessageBoxButtons.OKCancel ? TALBEVANResources.MessageBoxButtonOk : TALBEVANResources.MessageBoxButtonRetry;
                 btn2.ConfirmButtonStyle = true;
                 btn2.Margin = new Padding(space, space, 0, 0);
                 btn2.Click += new EventHandler(OkButton_Click);
 
                 buttonFlowPanel.Controls.Add(btn2);
 
-                totWidth += (space + btn2.Width + space) * 2; // Retry button & Cancel button width calculation
+                totWidth += (space + btn2.Width + space) * 2; // Retry or OK button & Cancel button width calculation
             }
             else
             {
-                // Any other value, including OK and OKCancel, gets a single OK button whose click
+                // Any other value, OK among them, gets a single OK button whose click
                 // returns dialogResultOK, which is still DialogResult.OK.
                 TwButton btn = new TwButton();
                 btn.SetTwStyle(Style);

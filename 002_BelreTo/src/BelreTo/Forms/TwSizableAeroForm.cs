@@ -109,6 +109,7 @@ namespace BelreTo.Forms
 
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             if (IsResizing)
             {
                 ChildForm.Size = new Size(this.Size.Width - 16, this.Size.Height - 9);
@@ -122,8 +123,11 @@ namespace BelreTo.Forms
 
         void Form1_LocationChanged(object sender, EventArgs e)
         {
-            // Moving the frame always drags the child along at the sizable-border offset.
-            ChildForm.Location = new Point(this.Location.X + 8, this.Location.Y + 1);
+            // Moving the frame drags the child along at the offset UpdateSizeLoc uses for the border.
+            if (this.FormBorderStyle == FormBorderStyle.Sizable)
+                ChildForm.Location = new Point(this.Location.X + 8, this.Location.Y + 1);
+            else
+                ChildForm.Location = this.Location;
         }
 
         protected override CreateParams CreateParams

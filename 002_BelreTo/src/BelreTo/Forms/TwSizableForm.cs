@@ -129,20 +129,20 @@ namespace BelreTo.Forms
         }
 
         /// <summary>
-        /// WM_NCPAINT always goes to the base class; only hit-test and mouse-move messages are
-        /// checked against the edge boxes.
+        /// WM_NCPAINT always goes to the base class; only hit-test messages, whose LParam holds screen
+        /// coordinates, are checked against the edge boxes.
         /// </summary>
         protected override void WndProc(ref Message m)
         {
             bool setMessageRes = false;
             if (m.Msg != WM_NCPAINT)
             {
-                if (m.Msg == WM_NCHITTEST || m.Msg == WM_MOUSEMOVE)
+                if (m.Msg == WM_NCHITTEST)
                 {
                     Size formSize = this.Size;
                     // The low and high 16 bits of LParam become x and y, which are then converted
                     // from screen to client coordinates.
-                    Point screenPoint = new Point(m.LParam.ToInt32());
+                    Point screenPoint = new Point(unchecked((int)m.LParam.ToInt64()));
                     Point clientPoint = this.PointToClient(screenPoint);
                     // The eight boxes don't overlap: the corners are 10x10 squares and the edges
                     // stop 10 pixels short of each corner, so dictionary order never decides which
@@ -189,7 +189,8 @@ namespace BelreTo.Forms
             // rectangle runs from (4, 4) to (305, 205), one pixel outside the child on every side.
             if(ChildForm != null)
             {
-                e.Graphics.DrawRectangle(new Pen(style.GetControlHighlightColor()), ChildOffset.X - borderOffset, ChildOffset.Y - borderOffset, ChildForm.Width + borderOffset, ChildForm.Height + borderOffset);
+                using (Pen pen = new Pen(style.GetControlHighlightColor()))
+                    e.Graphics.DrawRectangle(pen, ChildOffset.X - borderOffset, ChildOffset.Y - borderOffset, ChildForm.Width + borderOffset, ChildForm.Height + borderOffset);
             }
 
             base.OnPaint(e);
@@ -215,7 +216,11 @@ namespace BelreTo.Forms
             #endregion
 
             //apply the graphics path to the form's region.
+            Region oldRegion = this.Region;
             this.Region = new Region(gp);
+            gp.Dispose();
+            if (oldRegion != null)
+                oldRegion.Dispose();
             //invalidate this so that the OnPaint gets called again.
             this.Invalidate(true);
         }

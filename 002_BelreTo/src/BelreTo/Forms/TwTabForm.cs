@@ -525,7 +525,7 @@ namespace BelreTo.Forms
             {
                 return buttonImageList.Images[key];
             }
-            return new Bitmap(IconSize.Width, IconSize.Height);
+            return null; // no image: nothing is drawn
         }
 
         private void MainPanel_Paint(object sender, PaintEventArgs e)
@@ -590,6 +590,11 @@ namespace BelreTo.Forms
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                titleFont.Dispose();
+                sideBarFont.Dispose();
             }
             base.Dispose(disposing);
         }

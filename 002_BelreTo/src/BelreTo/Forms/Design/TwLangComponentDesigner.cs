@@ -75,7 +75,7 @@ namespace BelreTo.Forms.Design
             {
                 foreach (string typeName in typeNames)
                 {
-                    Type t = Type.GetType(typeName);
+                    Type t = TwForm.GetType(typeName); // Type.GetType alone would miss the project's own types
                     if (t == null)
                     {
                         MessageBox.Show("Type " + typeName + " not found! Make sure it contains valid namespace and class name (e.g Namespace.ClassName).", 
