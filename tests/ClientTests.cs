@@ -110,11 +110,14 @@ namespace BelreTo.Tests
             Assert.DoesNotContain("secret", encrypted);
             Assert.Equal(5120 / 8, Convert.FromBase64String(encrypted).Length);
             Assert.Contains("-> plain scan", Lines("scan.dbg.log").Single());
+            log.Write(new string('s', 650), "scanner", LogLevel.ERROR);
+            Assert.Equal(5, Lines("scan.log").Length);
+            Assert.All(Lines("scan.log"), l => Assert.Equal(5120 / 8, Convert.FromBase64String(l).Length));
 
             log.Settings.IsDebug = true;
             log.WriteSystemInfo(LogLevel.ERROR);
             Assert.Contains(Lines("scan.dbg.log"), l => l.Contains("OSVersion="));
-            Assert.Single(Lines("scan.log"));
+            Assert.Equal(5, Lines("scan.log").Length);
         }
 
         [Fact]

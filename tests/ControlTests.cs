@@ -325,6 +325,21 @@ namespace BelreTo.Tests
             Assert.Equal(new Size(3, TwUtil.GetDPIScaledValue(100)), devider.Size);
             devider.Size = new Size(50, 50);
             Assert.Equal(new Size(3, TwUtil.GetDPIScaledValue(100)), devider.Size);
+
+            // at 150 %, the designer reads Length back and sets it again on each reload
+            System.Reflection.FieldInfo factor = typeof(TwUtil).GetField("scalingFactor", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            object screenFactor = factor.GetValue(null);
+            factor.SetValue(null, 1.5f);
+            try
+            {
+                devider.Length = devider.Length;
+                devider.Length = devider.Length;
+                Assert.Equal(new Size(3, 150), devider.Size);
+            }
+            finally
+            {
+                factor.SetValue(null, screenFactor);
+            }
         }
     }
 }
