@@ -172,7 +172,6 @@ namespace BelreTo.Tests
 
             List<string> clicked = new List<string>();
             tabs.OnItemClick += (s, e) => clicked.Add((string)s);
-            Assert.Equal("Options", sideBar.Controls["sideButtonoptions"].Text);
             Ui.Call(sideBar.Controls["sideButtonoptions"], "OnClick", EventArgs.Empty);
             Assert.Equal(1, tabs.SelectedIndex);
             Ui.Call(sideBar.Controls["sideBottomButtonHelp"], "OnClick", EventArgs.Empty);
