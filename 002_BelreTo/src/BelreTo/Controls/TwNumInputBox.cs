@@ -417,6 +417,8 @@ namespace BelreTo.Controls
 				{
 					components.Dispose();
 				}
+				if (this.Parent != null)
+					this.Parent.MouseEnter -= new EventHandler(Parent_MouseEnter);
 			}
 			base.Dispose(disposing);
 		}

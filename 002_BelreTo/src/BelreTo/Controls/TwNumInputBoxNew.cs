@@ -156,6 +156,12 @@ namespace BelreTo.Controls
 			this.textBox.MouseEnter -= new EventHandler(Parent_MouseEnter);
 			this.textBox.MouseEnter += new EventHandler(Parent_MouseEnter);
 		}
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && this.Parent != null)
+				this.Parent.MouseEnter -= new EventHandler(Parent_MouseEnter);
+			base.Dispose(disposing);
+		}
 		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
 		{
 			height = TwUtil.GetDPIScaledValue(32);
