@@ -213,7 +213,12 @@ namespace BelreTo.Controls
             g.PageUnit = GraphicsUnit.Pixel;
 
             Size sz = TextRenderer.MeasureText(g, text, this.Font);
-            SolidBrush textBrush = new SolidBrush(this.Enabled ? Color.Black : Color.Gray);
+            SolidBrush textBrush = new SolidBrush(Color.Black);
+            if (!this.Enabled)
+            {
+                textBrush.Dispose();
+                textBrush = new SolidBrush(Color.Gray);
+            }
             float textOffsetY = (Height / 2) - (sz.Height / 2) + 1;
             g.DrawString(text, Font, textBrush, TextOffsetX, textOffsetY, format);
 
