@@ -122,8 +122,7 @@ namespace BelreTo.Controls {
         /// Change the editing image to match the saved, original image.
         /// </summary>
         public void ResetToOriginal() {
-            this.originalImage.Position = 0;
-            using (Image original = Image.FromStream(originalImage)) // LoadImage closes the stream the image reads from
+            using (Image original = GetOriginalImage()) // LoadImage closes the stream the image reads from
             using (Image copy = new Bitmap(original))
                 LoadImage(copy);
         }
