@@ -33,13 +33,13 @@ namespace DaldeRex
             WritePrivateProfileString(Section, Key, Value, this._Path);
         }
 
-        public string IniReadValue(string Section, string Key, string defualt = "")
+        public string IniReadValue(string Section, string Key, string defaultValue = "")
         {
             StringBuilder temp = new StringBuilder(1024);
             int i = GetPrivateProfileString(Section, Key, "", temp, 1024, _Path);
             if (i > 0)
                 return temp.ToString();
-            return defualt;
+            return defaultValue;
         }
     }
 }

@@ -81,10 +81,10 @@ namespace DaldeRex
                 {
                     foreach (Assembly assm in AppDomain.CurrentDomain.GetAssemblies())
                     {
-                        AssemblyName asmName1 = assm.GetName();
-                        if (asmName1.Name.StartsWith("System"))
+                        AssemblyName loadedAsmName = assm.GetName();
+                        if (loadedAsmName.Name.StartsWith("System"))
                         {
-                            infoLines.Add(string.Format("AppDomain.CurrentDomain .NET version = " + asmName1.Version));
+                            infoLines.Add(string.Format("AppDomain.CurrentDomain .NET version = " + loadedAsmName.Version));
                             break;
                         }
                     }
@@ -208,7 +208,7 @@ namespace DaldeRex
                     IniFile ini = new IniFile(path2ini);
                     _Settings.IncludedModules = ini.IniReadValue("Log", "IncludedModules", _Settings.IncludedModules);
                     _Settings.ExcludedModules = ini.IniReadValue("Log", "ExcludedModules", _Settings.ExcludedModules);
-                    _Settings.LogFileName = ini.IniReadValue("Log", "FileName", _Settings.LogFileName); ;
+                    _Settings.LogFileName = ini.IniReadValue("Log", "FileName", _Settings.LogFileName);
                     _Settings.LogFolder = ini.IniReadValue("Log", "Folder", _Settings.LogFolder);
                     _Settings.MaxFileNumber = int.Parse(ini.IniReadValue("Log", "MaxFileNumber", _Settings.MaxFileNumber + ""));
                     _Settings.MaxFileSize = int.Parse(ini.IniReadValue("Log", "MaxFileSize", _Settings.MaxFileSize + ""));
@@ -217,8 +217,8 @@ namespace DaldeRex
                     _Settings.LogLevel = LogLevelFromString(ini.IniReadValue("Log", "Level", LogLevelToString(_Settings.LogLevel)));
                     _Settings.PrivateKeyLocationProp = ini.IniReadValue("Log", "PrivateKeyLocation", _Settings.PrivateKeyLocationProp);
                     _Settings.IsLoggingEnabled = bool.Parse(ini.IniReadValue("Log", "Enabled", "False"));
-                    _Settings.LogFolder = CheckEnvironmentVaribales(_Settings.LogFolder);
-                    _Settings.LogFileName = CheckEnvironmentVaribales(_Settings.LogFileName);
+                    _Settings.LogFolder = CheckEnvironmentVariables(_Settings.LogFolder);
+                    _Settings.LogFileName = CheckEnvironmentVariables(_Settings.LogFileName);
                     CheckLogsMaxSize();
                 }
                 _Settings.IsValidKey = CheckPrivateKeyValidity();
@@ -264,7 +264,7 @@ namespace DaldeRex
             }
         }
 
-        private string CheckEnvironmentVaribales(string logFileName)
+        private string CheckEnvironmentVariables(string logFileName)
         {
             string result = logFileName;
             try
@@ -324,7 +324,7 @@ namespace DaldeRex
                 try
                 {
                     // server only knows the public key, and uses that to encrypt
-                    rsa.FromXmlString(publicKeyxml.ToString());
+                    rsa.FromXmlString(publicKeyxml);
                     return Convert.ToBase64String(rsa.Encrypt(bytesToEncrypt, true));
                 }
                 finally
@@ -346,7 +346,7 @@ namespace DaldeRex
                     rsa.FromXmlString(privateKeyxml);
                     var bytes = Convert.FromBase64String(cipherString);
                     var decryptedBytes = rsa.Decrypt(bytes, true);
-                    var decryptedString = Encoding.UTF8.GetString(decryptedBytes).ToString();
+                    var decryptedString = Encoding.UTF8.GetString(decryptedBytes);
                     return decryptedString;
                 }
                 catch (Exception)
@@ -399,9 +399,9 @@ namespace DaldeRex
                         File.Create(fileName).Close();
 
                     outF = File.AppendText(fileName);
-                    string sgeverity = string.Format("{0,-8}", "[" + LogLevelToString(logLevel) + "]");
+                    string severity = string.Format("{0,-8}", "[" + LogLevelToString(logLevel) + "]");
                     var sProcessID = string.Format("{0,-8}", "[" + Process.GetCurrentProcess().Id + "]");
-                    var formatedMessage = dateIs.ToString("dd/MM/yyyy HH:mm:ss.ffff") + " " + sProcessID + sgeverity +
+                    var formatedMessage = dateIs.ToString("dd/MM/yyyy HH:mm:ss.ffff") + " " + sProcessID + severity +
                                              "[" + module + "] -> " + message + GetThreadInfo();
 
                     if (!_Settings.IsDebug && !isDebug && !_Settings.IsValidKey)
@@ -419,7 +419,7 @@ namespace DaldeRex
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine("ZalvaTra error:" + ex.Message.ToString());
+                    Console.WriteLine("ZalvaTra error:" + ex.Message);
                 }
                 finally
                 {
@@ -430,7 +430,7 @@ namespace DaldeRex
                     }
                     catch (Exception ex)
                     {
-                        Console.WriteLine("ZalvaTra error:" + ex.Message.ToString());
+                        Console.WriteLine("ZalvaTra error:" + ex.Message);
                     }
                 }
             }
@@ -452,15 +452,15 @@ namespace DaldeRex
             return " [" + threadInfo + "]";
         }
 
-        private bool IsDirPathValid(string a_path)
+        private bool IsDirPathValid(string dirPath)
         {
-            if (a_path.Trim() == string.Empty)
+            if (dirPath.Trim() == string.Empty)
                 return false;
 
             string root;
             try
             {
-                root = Path.GetPathRoot(a_path);
+                root = Path.GetPathRoot(dirPath);
             }
             catch (ArgumentException)
             {
@@ -574,7 +574,7 @@ namespace DaldeRex
 
         private string GetOldestFile(string LogsDirectory, string pattern)
         {
-            string fullFileName = LogsDirectory + "\\user-" + 0 + ".log"; ;
+            string fullFileName = LogsDirectory + "\\user-" + 0 + ".log";
             try
             {
                 String[] allfiles = System.IO.Directory.GetFiles(LogsDirectory, pattern);
@@ -598,8 +598,8 @@ namespace DaldeRex
         {
             if (_Settings != null && _Settings.ExcludedModules != null)
             {
-                string[] modulesToExlcude = _Settings.ExcludedModules.ToLower().Split(new char[] { ',' });
-                foreach (var item in modulesToExlcude)
+                string[] modulesToExclude = _Settings.ExcludedModules.ToLower().Split(new char[] { ',' });
+                foreach (var item in modulesToExclude)
                 {
                     if (item.Equals(module.ToLower()))
                         return true;

@@ -22,14 +22,14 @@ namespace TSscan_Client
 
         private void TwainRegistryChange_Check(object sender, EventArgs e)
         {
-            RegistryKey HKCU = Registry.CurrentUser.OpenSubKey("Software\\QuaroRio\\TSScan\\TwainProgress", true);
-            string progress = (string)HKCU.GetValue("progress");
+            RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\QuaroRio\\TSScan\\TwainProgress", true);
+            string progress = (string)key.GetValue("progress");
             if (progress != null)
             {
                 frmMain.communication("scanningupdate" + progress);
-                HKCU.DeleteValue("progress");
+                key.DeleteValue("progress");
             }
-            HKCU.Close();
+            key.Close();
         }
     }
 }

@@ -25,7 +25,7 @@ namespace TSscan_Client
                 sbInitOptions.AppendLine(string.Format("localdialog={0}", threadexchange.localdialog));
                 sbInitOptions.AppendLine(string.Format("progress={0}", threadexchange.progress));
                 sbInitOptions.AppendLine(string.Format("format={0}", threadexchange.format));
-                sbInitOptions.AppendLine(string.Format("compression={0}", threadexchange.compresion));
+                sbInitOptions.AppendLine(string.Format("compression={0}", threadexchange.compression));
                 sbInitOptions.AppendLine(string.Format("filename={0}", threadexchange.filename));
                 sbInitOptions.AppendLine(string.Format("brightness={0}", threadexchange.brightness));
                 sbInitOptions.AppendLine(string.Format("contrast={0}", threadexchange.contrast));
@@ -126,7 +126,7 @@ namespace TSscan_Client
     {
         public static string format = string.Empty;
         public static string filename = string.Empty;
-        public static string compresion = string.Empty;
+        public static string compression = string.Empty;
         public static string resolution = string.Empty;
         public static string color = string.Empty;
         public static string quality = "60";
