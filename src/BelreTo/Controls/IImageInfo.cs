@@ -24,11 +24,9 @@ namespace BelreTo.Controls {
         public int PageNum;
         public int PDFResolution { get; set; }
         public string PDFPassword { get; set; }
-        private IDocumentManager pdfPrint;
 
-        public PdfImageInfo(IDocumentManager pdfPrint, string password) {
-            this.pdfPrint = pdfPrint;
-            this.DocumentManager = pdfPrint;
+        public PdfImageInfo(IDocumentManager documentManager, string password) {
+            this.DocumentManager = documentManager;
             this.PDFPassword = password;
         }
     }

@@ -27,7 +27,7 @@ namespace BelreTo.Controls
         protected EventHandlerList valueChangedEventDelegates = new EventHandlerList();
 
         /// <summary>
-        /// Initialize new instance TwCehckBox
+        /// Initialize new instance TwCheckBox
         /// </summary>
         public TwCheckBox()
         {

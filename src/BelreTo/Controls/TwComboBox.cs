@@ -123,7 +123,7 @@ namespace BelreTo.Controls
         }
 
         /// <summary>
-        /// Draw textPromt
+        /// Draw textPrompt
         /// </summary>
         private void DrawTextPrompt()
         {
@@ -162,7 +162,7 @@ namespace BelreTo.Controls
         }
 
         /// <summary>
-        /// On comobox gets focus
+        /// On combobox gets focus
         /// </summary>
         /// <param name="e">eventargs</param>
         protected override void OnGotFocus(EventArgs e)
@@ -215,18 +215,18 @@ namespace BelreTo.Controls
 
                 if (DropDownStyle != ComboBoxStyle.DropDown)
                 {
-                    Rectangle contentRectMaasureb = new Rectangle(2, e.Bounds.Top, e.Bounds.Width, e.Bounds.Height);
+                    Rectangle contentRectMeasure = new Rectangle(2, e.Bounds.Top, e.Bounds.Width, e.Bounds.Height);
                     TextRenderer.DrawText(e.Graphics,
                         this.GetItemText(this.Items[e.Index]),
-                        this.Font, contentRectMaasureb, foreColorToUse,
+                        this.Font, contentRectMeasure, foreColorToUse,
                         TextFormatFlags.VerticalCenter);
                 }
                 else
                 {
-                    Rectangle contentRectMaasure = new Rectangle(2, e.Bounds.Top, this.Width, e.Bounds.Height);
+                    Rectangle contentRectMeasure = new Rectangle(2, e.Bounds.Top, this.Width, e.Bounds.Height);
                     TextRenderer.DrawText(e.Graphics,
                         this.GetItemText(this.Items[e.Index]),
-                        this.Font, contentRectMaasure, foreColorToUse,
+                        this.Font, contentRectMeasure, foreColorToUse,
                         TextFormatFlags.VerticalCenter);
                 }
             }
@@ -315,7 +315,7 @@ namespace BelreTo.Controls
         }
 
         /// <summary>
-        /// Get Preffered Size.
+        /// Get Preferred Size.
         /// </summary>
         /// <param name="proposedSize">proposed size</param>
         /// <returns>size</returns>

@@ -216,15 +216,15 @@ namespace BelreTo.Controls
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBilinear;
 
             Rectangle clientRect = this.ClientRectangle;
-            Rectangle rectangle2 = this.DisplayRectangle;
+            Rectangle displayRectangle = this.DisplayRectangle;
 
             Brush b = new SolidBrush(style.GetControlForeColor());
             g.FillRectangle(b, clientRect);
             b.Dispose();
 
-            Region r1 = g.Clip;
-            Rectangle rectangle1 = new Rectangle(rectangle2.Left, clientRect.Top, rectangle2.Width, clientRect.Height);
-            g.SetClip(rectangle1);
+            Region oldClip = g.Clip;
+            Rectangle clipRectangle = new Rectangle(displayRectangle.Left, clientRect.Top, displayRectangle.Width, clientRect.Height);
+            g.SetClip(clipRectangle);
 
             headerItemRectangles.Clear();
 
@@ -235,12 +235,12 @@ namespace BelreTo.Controls
 
             if (SelectedTab != null)
             {
-                rectangle2.Offset(1, 1);
-                rectangle2.Width -= 2;
-                rectangle2.Height -= 2;
+                displayRectangle.Offset(1, 1);
+                displayRectangle.Width -= 2;
+                displayRectangle.Height -= 2;
 
-                rectangle2.Width -= 1;
-                rectangle2.Height -= 1;
+                displayRectangle.Width -= 1;
+                displayRectangle.Height -= 1;
             }
         }
 

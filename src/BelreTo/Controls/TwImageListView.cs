@@ -29,7 +29,7 @@ namespace BelreTo.Controls
         private const int ImageOffset = 10;
         private const String ImageControlNamePrefix = "imageControl_";        
 
-        private readonly Size ThumbnailImage = new Size(90, 64);
+        private readonly Size ThumbnailSize = new Size(90, 64);
         private ScrollBar horizontalScrollBar = new HScrollBar();
         
         private int imageKey;
@@ -270,7 +270,7 @@ namespace BelreTo.Controls
                 Bitmap image = (Bitmap)Image.FromFile(fileFullPath);
                 this.DocumentManager.SetObject(fileFullPath, image.ImageToByte());
 
-                StorageItem si = new StorageItem(DocumentManager, fileFullPath, image.ResizeBitmap(this.ThumbnailImage.Width, this.ThumbnailImage.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb), fileFullPath);
+                StorageItem si = new StorageItem(DocumentManager, fileFullPath, image.ResizeBitmap(this.ThumbnailSize.Width, this.ThumbnailSize.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb), fileFullPath);
                 this.images.Add(si);
                 image.Dispose();
                 this.UpdateImageControls();
@@ -300,7 +300,7 @@ namespace BelreTo.Controls
                         using (Bitmap page = new Bitmap(image))
                         {
                             this.DocumentManager.SetObject(storageKey, page.ImageToByte());
-                            this.images.Add(new StorageItem(DocumentManager, storageKey, page.ResizeBitmap(this.ThumbnailImage.Width, this.ThumbnailImage.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb), fileFullPath));
+                            this.images.Add(new StorageItem(DocumentManager, storageKey, page.ResizeBitmap(this.ThumbnailSize.Width, this.ThumbnailSize.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb), fileFullPath));
                         }
                         this.imageKey++;
                     }
@@ -320,14 +320,14 @@ namespace BelreTo.Controls
 
         public void AddImage(Image image)
         {
-            this.AddImage(image, ((Bitmap)image).ResizeBitmap(this.ThumbnailImage.Width, this.ThumbnailImage.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb));
+            this.AddImage(image, ((Bitmap)image).ResizeBitmap(this.ThumbnailSize.Width, this.ThumbnailSize.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb));
         }
 
         public void AddImage(Image image, Image thumbnailImage)
         {
             if (thumbnailImage == null)
             {
-                thumbnailImage = ((Bitmap)image).ResizeBitmap(this.ThumbnailImage.Width, this.ThumbnailImage.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                thumbnailImage = ((Bitmap)image).ResizeBitmap(this.ThumbnailSize.Width, this.ThumbnailSize.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             }
 
             string storageKey = Guid.NewGuid().ToString();
@@ -413,7 +413,7 @@ namespace BelreTo.Controls
 
             string storageKey = Guid.NewGuid().ToString();
             DocumentManager.SetObject(storageKey, image.ImageToByte());
-            this.images[imageId] = new StorageItem(DocumentManager, storageKey, ((Bitmap)image).ResizeBitmap(this.ThumbnailImage.Width, this.ThumbnailImage.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb));
+            this.images[imageId] = new StorageItem(DocumentManager, storageKey, ((Bitmap)image).ResizeBitmap(this.ThumbnailSize.Width, this.ThumbnailSize.Height, true, System.Drawing.Imaging.PixelFormat.Format32bppArgb));
 
             if (redraw)
             {
@@ -430,8 +430,8 @@ namespace BelreTo.Controls
         private void PaintImageControlSelection(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Brush col = new SolidBrush(this.style.GetControlHighlightColor());
-            Pen pen = new Pen(col, 3);
+            Brush highlightBrush = new SolidBrush(this.style.GetControlHighlightColor());
+            Pen pen = new Pen(highlightBrush, 3);
 
             foreach (int si in this.selectedItems)
             {
@@ -445,7 +445,7 @@ namespace BelreTo.Controls
             }
 
             pen.Dispose();
-            col.Dispose();
+            highlightBrush.Dispose();
         }
 
         protected override void OnResize(EventArgs e)
@@ -653,7 +653,7 @@ namespace BelreTo.Controls
             leftButton.BackgroundImage = TALBEVANResources.importMenuArrowLeft;
             leftButton.Location = new Point(0, panel.Height - leftButton.Size.Height);
             leftButton.Click += new EventHandler(this.MenuButton_Click);
-            leftButton.MouseEnter += new EventHandler(this.MenutButton_MouseEnter);
+            leftButton.MouseEnter += new EventHandler(this.MenuButton_MouseEnter);
             leftButton.MouseLeave += new EventHandler(this.MenuButton_MouseLeave);
 
             TwPanel rightButton = new TwPanel();
@@ -663,7 +663,7 @@ namespace BelreTo.Controls
             rightButton.BackgroundImage = TALBEVANResources.importMenuArrowRight;
             rightButton.Location = new Point(rightButton.Width, panel.Height - rightButton.Size.Height);
             rightButton.Click += new EventHandler(this.MenuButton_Click);
-            rightButton.MouseEnter += new EventHandler(this.MenutButton_MouseEnter);
+            rightButton.MouseEnter += new EventHandler(this.MenuButton_MouseEnter);
             rightButton.MouseLeave += new EventHandler(this.MenuButton_MouseLeave);
 
             TwPanel editButton = new TwPanel();
@@ -673,7 +673,7 @@ namespace BelreTo.Controls
             editButton.BackgroundImage = TALBEVANResources.importMenuEdit;
             editButton.Location = new Point(rightButton.Width * 2, panel.Height - editButton.Size.Height);
             editButton.Click += new EventHandler(this.MenuButton_Click);
-            editButton.MouseEnter += new EventHandler(this.MenutButton_MouseEnter);
+            editButton.MouseEnter += new EventHandler(this.MenuButton_MouseEnter);
             editButton.MouseLeave += new EventHandler(this.MenuButton_MouseLeave);
 
             TwPanel trashButton = new TwPanel();
@@ -683,7 +683,7 @@ namespace BelreTo.Controls
             trashButton.BackgroundImage = TALBEVANResources.importMenuTrash;
             trashButton.Location = new Point(trashButton.Width * 3, panel.Height - trashButton.Size.Height);
             trashButton.Click += new EventHandler(this.MenuButton_Click);
-            trashButton.MouseEnter += new EventHandler(this.MenutButton_MouseEnter);
+            trashButton.MouseEnter += new EventHandler(this.MenuButton_MouseEnter);
             trashButton.MouseLeave += new EventHandler(this.MenuButton_MouseLeave);
 
             panel.Controls.Add(leftButton);
@@ -740,7 +740,7 @@ namespace BelreTo.Controls
             }
         }
 
-        private void MenutButton_MouseEnter(object sender, EventArgs e)
+        private void MenuButton_MouseEnter(object sender, EventArgs e)
         {
             Control senderControl = (Control)sender;
             if (senderControl.Name.StartsWith("rightButton"))
@@ -916,10 +916,10 @@ namespace BelreTo.Controls
 
         private void EditItem_Click(object sender, EventArgs e)
         {
-            MenuItem showContextMenuItem = sender as MenuItem;
-            if (showContextMenuItem != null)
+            MenuItem menuItem = sender as MenuItem;
+            if (menuItem != null)
             {
-                int imageId = ((TwImageBox)showContextMenuItem.GetContextMenu().SourceControl).ImageIndex;
+                int imageId = ((TwImageBox)menuItem.GetContextMenu().SourceControl).ImageIndex;
                 EventHandler<TwImageEventArgs> h = (EventHandler<TwImageEventArgs>)this.listEventDelegates[TwImageListView.itemClickEventKey];
 
                 if (h != null)
@@ -1113,30 +1113,30 @@ namespace BelreTo.Controls
 
         private void MoveRightItem_Click(object sender, EventArgs e)
         {
-            MenuItem showContextMenuItem = sender as MenuItem;
-            if (showContextMenuItem != null)
+            MenuItem menuItem = sender as MenuItem;
+            if (menuItem != null)
             {
-                Control sourceControl = showContextMenuItem.GetContextMenu().SourceControl;
+                Control sourceControl = menuItem.GetContextMenu().SourceControl;
                 this.MoveRight(sourceControl);
             }
         }
 
         private void MoveLeftItem_Click(object sender, EventArgs e)
         {
-            MenuItem showContextMenuItem = sender as MenuItem;
-            if (showContextMenuItem != null)
+            MenuItem menuItem = sender as MenuItem;
+            if (menuItem != null)
             {
-                Control sourceControl = showContextMenuItem.GetContextMenu().SourceControl;
+                Control sourceControl = menuItem.GetContextMenu().SourceControl;
                 this.MoveLeft(sourceControl);
             }
         }
 
         private void DiscardItem_Click(object sender, EventArgs e)
         {
-            MenuItem showContextMenuItem = sender as MenuItem;
-            if (showContextMenuItem != null)
+            MenuItem menuItem = sender as MenuItem;
+            if (menuItem != null)
             {
-                Control sourceControl = showContextMenuItem.GetContextMenu().SourceControl;
+                Control sourceControl = menuItem.GetContextMenu().SourceControl;
                 this.Discard(sourceControl);
             }
         }

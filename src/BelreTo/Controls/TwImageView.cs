@@ -266,15 +266,15 @@ namespace BelreTo.Controls {
         }
 
         private void DrawRectangle(Graphics g, Size originalSize, Point startPoint, Point endPoint) {
-            var Brush = new SolidBrush(Color.Black);           
+            var brush = new SolidBrush(Color.Black);           
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
             g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             Rectangle rect = new Rectangle();
             rect.Location = new Point(Math.Min(startPoint.X, endPoint.X), Math.Min(startPoint.Y, endPoint.Y));
             rect.Size = new System.Drawing.Size(Math.Abs(startPoint.X - endPoint.X), Math.Abs(startPoint.Y - endPoint.Y));
-            g.FillRectangle(Brush, rect);
-            Brush.Dispose();
+            g.FillRectangle(brush, rect);
+            brush.Dispose();
         }
 
         private Point GetZoomedPoint(Size originalSize, Point point) {
@@ -285,10 +285,10 @@ namespace BelreTo.Controls {
 
         private void CreateContextMenu() {
             this.ImageContextMenu = new ContextMenu();
-            MenuItem item = this.ImageContextMenu.MenuItems.Add("Crop");
+            MenuItem cropItem = this.ImageContextMenu.MenuItems.Add("Crop");
             MenuItem cancelItem = this.ImageContextMenu.MenuItems.Add("Cancel");
             // Attach Events to menu items
-            item.Click += CropItem_Click;
+            cropItem.Click += CropItem_Click;
             cancelItem.Click += CancelItem_Click;
         }
         public void CropImage(RectangleF rectangle) {

@@ -22,7 +22,7 @@ namespace BelreTo.Controls
     private Brush controlBrush;
     private bool checkboxEnabled;
     private bool headerVisible;
-    private Bitmap defautlItemIcon;
+    private Bitmap defaultItemIcon;
 
     private Dictionary<string, Bitmap> menuButtons = new Dictionary<string, Bitmap>();
     private readonly int BOTTOM_MENU_OFFSET = TwUtil.GetDPIScaledValue(30);
@@ -114,8 +114,8 @@ namespace BelreTo.Controls
 
     public Bitmap DefaultItemIcon
     {
-      get { return defautlItemIcon; }
-      set { defautlItemIcon = value; }
+      get { return defaultItemIcon; }
+      set { defaultItemIcon = value; }
     }
 
     public string[] Items
@@ -419,10 +419,10 @@ namespace BelreTo.Controls
       if (!_isUpdating)
       {
         _selectedIndex = -1;
-        Update();  // calls only the OnPaint (not the entire Control hierachy!) 
+        Update();  // calls only the OnPaint (not the entire Control hierarchy!) 
         if (IsItemVisible(itemList.Count - 1))
         {
-          Invalidate(); // makes the above Update nessesary, otherwise its recursive
+          Invalidate(); // makes the above Update necessary, otherwise its recursive
         }
       }
     }
@@ -484,7 +484,7 @@ namespace BelreTo.Controls
           if (itemRectangles[itemKey].Contains(e.Location))
           {
             _selectedIndex = itemKey;
-            UpdateSelectionDict(_selectedIndex);
+            ToggleItemChecked(_selectedIndex);
             RaiseSelectedIndexChanged();
             Invalidate();
             return;
@@ -506,7 +506,7 @@ namespace BelreTo.Controls
       }
     }
 
-    private void UpdateSelectionDict(int selectedIndex)
+    private void ToggleItemChecked(int selectedIndex)
     {
       if (itemCheckDict.ContainsKey(selectedIndex))
       {
@@ -555,14 +555,14 @@ namespace BelreTo.Controls
     private int GetMaxHorizontalOverflow()
     {
       var textRectWidth = Width - GetLeftOffset();
-      int maxTextLength = 0;
+      int maxOverflow = 0;
       foreach (var item in Items)
       {
-        var charExcess = TextTooLong(item, textRectWidth);
-        if (charExcess > maxTextLength)
-          maxTextLength = charExcess;
+        var textOverflow = GetTextOverflow(item, textRectWidth);
+        if (textOverflow > maxOverflow)
+          maxOverflow = textOverflow;
       }
-      return maxTextLength;
+      return maxOverflow;
     }
 
     private bool ShowHorizontalScrollbar()
@@ -745,7 +745,7 @@ namespace BelreTo.Controls
       }
     }
 
-    private int TextTooLong(string text, int width)
+    private int GetTextOverflow(string text, int width)
     {
       if(string.IsNullOrEmpty(text) || width <=0)
       {

@@ -148,7 +148,7 @@ namespace BelreTo.Controls
 			this.textBox.BorderStyle = System.Windows.Forms.BorderStyle.None;
 			this.textBox.Size = new Size(Width - ButtonWidth - 13, Height - 4);
 			var top = (Height - this.textBox.Size.Height) / 2;
-			this.textBox.Location = new Point(6, top + 2);
+			this.textBox.Location = new Point(TextBoxOffsetX, top + 2);
 		}
 
 		protected override void OnResize(EventArgs e)
@@ -202,29 +202,29 @@ namespace BelreTo.Controls
 		private void PaintBorder(PaintEventArgs e)
 		{
 			var g = e.Graphics;
-			var penBorderBrush = new SolidBrush(style.GetControlBorderColor());
-			using (var p = new Pen(penBorderBrush, 1.5f))
+			var borderBrush = new SolidBrush(style.GetControlBorderColor());
+			using (var p = new Pen(borderBrush, 1.5f))
 			{
                 g.DrawRectangle(p, 1, 1, this.Width-3,this.Height-3);
 			}
-			penBorderBrush.Dispose();
+			borderBrush.Dispose();
 		}
 
 		private void PaintArrows(PaintEventArgs e)
 		{
-			Brush invertToolbarBrush = new SolidBrush(style.GetControlBorderColor());
+			Brush hoverBrush = new SolidBrush(style.GetControlBorderColor());
 
 			if (this.ButtonUpHover)
 			{
-				e.Graphics.FillRectangle(invertToolbarBrush, ButtonUpRect);
+				e.Graphics.FillRectangle(hoverBrush, ButtonUpRect);
 			}
 
 			if (this.ButtonDownHover)
 			{
-				e.Graphics.FillRectangle(invertToolbarBrush, ButtonDownRect);
+				e.Graphics.FillRectangle(hoverBrush, ButtonDownRect);
 			}
 
-			invertToolbarBrush.Dispose();
+			hoverBrush.Dispose();
 
 			e.Graphics.DrawImage(TALBEVANResources.NumInputUp,
 				Width - ButtonOffset - ButtonWidth,

@@ -45,8 +45,8 @@ namespace BelreTo.Controls
 
 			baseUpDownText.Visible = false;
 			baseUpDownButtons.Visible = false;
-			baseUpDownText.SizeChanged += new EventHandler(TwNumInputBoxNew_SizeChanged);
-			baseUpDownText.LocationChanged += new EventHandler(TwNumInputBoxNew_LocationChanged);
+			baseUpDownText.SizeChanged += new EventHandler(BaseUpDownText_SizeChanged);
+			baseUpDownText.LocationChanged += new EventHandler(BaseUpDownText_LocationChanged);
 			textBox.KeyPress += new KeyPressEventHandler(TextBox_KeyPress);
 
 			textBox.Location = new Point(baseUpDownText.Location.X, 6);
@@ -124,11 +124,11 @@ namespace BelreTo.Controls
             return regEx.IsMatch(textBox.Text);
         }
 
-		void TwNumInputBoxNew_SizeChanged(object sender, EventArgs e)
+		void BaseUpDownText_SizeChanged(object sender, EventArgs e)
 		{
 			textBox.Size = new Size(baseUpDownText.Width, 28);
 		}
-		void TwNumInputBoxNew_LocationChanged(object sender, EventArgs e)
+		void BaseUpDownText_LocationChanged(object sender, EventArgs e)
 		{
 			var top = (Height - this.textBox.Size.Height) / 2;
 			textBox.Location = new Point(baseUpDownText.Location.X, top);
@@ -177,7 +177,7 @@ namespace BelreTo.Controls
 			{
 				baseUpDownButtons.Left = ClientSize.Width - baseUpDownButtons.Width;
 				baseUpDownText.Width = baseUpDownButtons.Left;
-				TwNumInputBoxNew_LocationChanged(baseUpDownText, e);
+				BaseUpDownText_LocationChanged(baseUpDownText, e);
 			}
 			this.Height = TwUtil.GetDPIScaledValue(32);
 		}
@@ -235,16 +235,16 @@ namespace BelreTo.Controls
 
 		private void PaintArrows(PaintEventArgs e)
 		{
-			Brush invertTwToolbarBrush = new SolidBrush(Color.LightGray);
+			Brush hoverBrush = new SolidBrush(Color.LightGray);
 			if (ButtonUpHover)
 			{
-				e.Graphics.FillRectangle(invertTwToolbarBrush, ButtonUpRect);
+				e.Graphics.FillRectangle(hoverBrush, ButtonUpRect);
 			}
 			if (ButtonDownHover)
 			{
-				e.Graphics.FillRectangle(invertTwToolbarBrush, ButtonDownRect);
+				e.Graphics.FillRectangle(hoverBrush, ButtonDownRect);
 			}
-			invertTwToolbarBrush.Dispose();
+			hoverBrush.Dispose();
 			e.Graphics.DrawImage(TALBEVANResources.NumInputUp, GetUpButtonLocation());
 			e.Graphics.DrawImage(TALBEVANResources.NumInputDown, GetDownButtonLocation());
 		}
@@ -252,12 +252,12 @@ namespace BelreTo.Controls
 		private void PaintBorder(PaintEventArgs e)
 		{
 			var g = e.Graphics;
-			var penBorderBrush = new SolidBrush(style.GetControlBorderColor());
-			using (var p = new Pen(penBorderBrush, 1f))
+			var borderBrush = new SolidBrush(style.GetControlBorderColor());
+			using (var p = new Pen(borderBrush, 1f))
 			{
 				g.DrawRectangle(p, 0, 0, this.Width-1, this.Height-1);
 			}
-			penBorderBrush.Dispose();
+			borderBrush.Dispose();
 		}
 
 		protected override void OnMouseClick(MouseEventArgs e)

@@ -30,7 +30,7 @@ namespace BelreTo.Controls
 
         private Font sideBarFont;
         private Font titleFont;
-        internal bool SideBarCollaped = false;
+        internal bool SideBarCollapsed = false;
         private ImageList buttonImageList;
         
         private string title;
@@ -196,7 +196,7 @@ namespace BelreTo.Controls
         private GraphicsPath GetMainPanelRegion()
         {
             int leftSideOffset = UnCollapsedSideBarWidth;
-            if (SideBarCollaped)
+            if (SideBarCollapsed)
             {
                 leftSideOffset = CollapsedSideBarWidth;
             }
@@ -260,8 +260,7 @@ namespace BelreTo.Controls
             int index = 0;
             foreach (string key in SideBottomButtons.Images.Keys)
             {
-                Object obj = SideBottomButtons.Images[key];
-                CreateSideBottomButton(index, key, (Image)obj);
+                CreateSideBottomButton(index, key, SideBottomButtons.Images[key]);
                 index++;
             }
 
@@ -359,16 +358,16 @@ namespace BelreTo.Controls
                 
                 if (buttonImageList != null && buttonImageList.Images.Count - 1 >= index)
                 {
-                    sideImage = (Image)buttonImageList.Images[index];
+                    sideImage = buttonImageList.Images[index];
                     e.Graphics.DrawImage(sideImage, 0, 0);
                 }
 
                 TabPage page = this.TabPages[this.SelectedIndex];
                 if (("sideButton" + page.Name).Equals(button.Name))
                 {
-                    using (Brush tab = new SolidBrush(style.GetControlHighlightColor()))
+                    using (Brush highlightBrush = new SolidBrush(style.GetControlHighlightColor()))
                     {
-                        e.Graphics.FillRectangle(tab, new Rectangle(0, 0, 3, button.Height));
+                        e.Graphics.FillRectangle(highlightBrush, new Rectangle(0, 0, 3, button.Height));
                     }
                 }
             }
@@ -426,7 +425,7 @@ namespace BelreTo.Controls
 
         private void MenuButton_Click(object sender, EventArgs e)
         {
-            SideBarCollaped = !SideBarCollaped;
+            SideBarCollapsed = !SideBarCollapsed;
             UpdateLocAndSize();
             mainPanel.Invalidate();
         }
@@ -498,7 +497,7 @@ namespace BelreTo.Controls
             bottomOffset += this.bottomOffset;
 
             int leftSideOffset = UnCollapsedSideBarWidth;
-            if (SideBarCollaped)
+            if (SideBarCollapsed)
             {
                 leftSideOffset = CollapsedSideBarWidth;
             }
@@ -541,7 +540,7 @@ namespace BelreTo.Controls
 
         private void DrawSubTitle(PaintEventArgs e, String text)
         {
-            if (SideBarCollaped)
+            if (SideBarCollapsed)
             {
                 return;
             }

@@ -173,7 +173,7 @@ namespace BelreTo.Controls
             this.Font = new Font(style.GetFontFamily(), Font.Size, Font.Style);
 
             textBox.BorderStyle = BorderStyle.None;
-            textBox.Location = new System.Drawing.Point(8, 6);
+            textBox.Location = new System.Drawing.Point(TextBoxOffsetX, 6);
             textBox.Size = new Size(this.Width - 16 - 6, this.Height - 4);
 
             textBox.MouseMove += new MouseEventHandler(TextBox_MouseMove);
@@ -237,7 +237,7 @@ namespace BelreTo.Controls
             if (oldFont != Font) // the control's own font may be shared with the inner box
                 oldFont.Dispose();
             int yPos = (this.Height - textBox.Height) / 2;
-            textBox.Location = new Point(8, yPos + 1);
+            textBox.Location = new Point(TextBoxOffsetX, yPos + 1);
             textBox.Refresh();
         }
 
@@ -264,32 +264,32 @@ namespace BelreTo.Controls
             graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             graphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
             
-            Brush gradientBrush;
+            Brush borderBrush;
             if (isMouseOver)
             {
-                gradientBrush = new SolidBrush(style.GetControlBorderDarkColor());
+                borderBrush = new SolidBrush(style.GetControlBorderDarkColor());
             }
             else
             {
-                gradientBrush = new SolidBrush(style.GetControlBorderColor());
+                borderBrush = new SolidBrush(style.GetControlBorderColor());
             }
 
             if (!this.Enabled || this.textBox.ReadOnly)
             {
-                using (Pen borderPen = new Pen(gradientBrush, 2))
+                using (Pen borderPen = new Pen(borderBrush, 2))
                 {
                     graphics.DrawRectangle(borderPen, 0.5F, 0.5F, this.Width - 2, this.Height - 2);
                 }
             }
             else
             {
-                using (Pen borderPen = new Pen(gradientBrush, 2))
+                using (Pen borderPen = new Pen(borderBrush, 2))
                 {
                     graphics.DrawRectangle(borderPen, 0.5F, 0.5F, this.Width - 2, this.Height - 2);
                 }
             }
 
-            gradientBrush.Dispose();
+            borderBrush.Dispose();
         }
 
         protected override void OnGotFocus(EventArgs e)

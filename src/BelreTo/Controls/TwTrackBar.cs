@@ -240,10 +240,10 @@ namespace BelreTo.Controls
             base.OnMouseMove(e);
             if (Capture & e.Button == MouseButtons.Left)
             {
-                Point customScreenC = e.Location;
-                int xPos = customScreenC.X;
-                float avgForWidth = (float)(maxValue - minValue) / (Width - TwUtil.GetDPIScaledValue(HorizontalOffset) * 2);
-                Value = (int)(xPos * avgForWidth + minValue);
+                Point clientPoint = e.Location;
+                int xPos = clientPoint.X;
+                float valuePerPixel = (float)(maxValue - minValue) / (Width - TwUtil.GetDPIScaledValue(HorizontalOffset) * 2);
+                Value = (int)(xPos * valuePerPixel + minValue);
 
                 if (Value <= minValue)
                 {
@@ -334,12 +334,12 @@ namespace BelreTo.Controls
             Graphics g = e.Graphics;
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
-            System.Drawing.Image rArrowIcon = GetTrackPointerImage();
+            System.Drawing.Image pointerImage = GetTrackPointerImage();
             Point trackPointerPosition = GetTrackPointerPosition();
 
-            g.DrawImage(rArrowIcon, trackPointerPosition.X, trackPointerPosition.Y,
-                TwUtil.GetDPIScaledValue(rArrowIcon.Width),
-                TwUtil.GetDPIScaledValue(rArrowIcon.Height));
+            g.DrawImage(pointerImage, trackPointerPosition.X, trackPointerPosition.Y,
+                TwUtil.GetDPIScaledValue(pointerImage.Width),
+                TwUtil.GetDPIScaledValue(pointerImage.Height));
         }
 
         private Rectangle GetTrackPointerRectangle()
@@ -390,9 +390,9 @@ namespace BelreTo.Controls
             brush.Dispose();
 
             brush = new SolidBrush(Color.Gray);
-            using (Pen pen1 = new Pen(brush, TwUtil.GetDPIScaledValue(2)))
+            using (Pen pen = new Pen(brush, TwUtil.GetDPIScaledValue(2)))
             {
-                e.Graphics.DrawLine(pen1, trackPointerPosition.X, Height / 2, Width - 5, Height / 2);
+                e.Graphics.DrawLine(pen, trackPointerPosition.X, Height / 2, Width - HorizontalOffset, Height / 2);
             }
 
             brush.Dispose();
