@@ -16,7 +16,7 @@ namespace BelreTo.Forms
     public class SizableForm : Form
     {
 
-        #region  Xp Media Center Windows  dwsapi calls
+        #region  Xp Media Center Windows  dwmapi calls
 
         [DllImport("Gdi32.dll")]
         private static extern IntPtr CreateRoundRectRgn(
@@ -68,7 +68,7 @@ namespace BelreTo.Forms
             }
         }
 
-        #endregion  Xp Media Center Windows  dwsapi calls
+        #endregion  Xp Media Center Windows  dwmapi calls
 
         #region  Fields
 

@@ -109,9 +109,9 @@ namespace BelreTo.Forms
             {
                 if (c.GetType() == typeof(TwFlatTabControl))
                 {
-                    foreach (Control cc in ((TwFlatTabControl)c).TabPages)
+                    foreach (Control tabPage in ((TwFlatTabControl)c).TabPages)
                     {
-                        UpdateChildComponentTwStyle(cc.Controls);
+                        UpdateChildComponentTwStyle(tabPage.Controls);
                     }
                 }
                 else if (c.GetType() == typeof(TwPageView) || c.GetType() == typeof(TwImagePageView))

@@ -129,12 +129,12 @@ namespace BelreTo.Forms
 
         private void UpdateControlsScaling()
         {
-            int y = 10;
+            int x = 10;
             if (ShowIcon)
             {
-                y = 32;
+                x = 32;
             }
-            formTitle.Location = new Point(((int)(y*TwUtil.GetDPIScalingFactor())), formTitle.Location.Y);
+            formTitle.Location = new Point(((int)(x*TwUtil.GetDPIScalingFactor())), formTitle.Location.Y);
         }
 
         private void UpdateFormSize()
@@ -144,7 +144,7 @@ namespace BelreTo.Forms
                 var newSize = new Size(Width - Padding.Left - Padding.Right, Height - TopPanel.Height - Padding.Top - Padding.Bottom);
                 if (newSize != ContainterForm.Size)
                 {
-                    ContainterForm.Size = new Size(Width - Padding.Left - Padding.Right, Height - TopPanel.Height - Padding.Top - Padding.Bottom);
+                    ContainterForm.Size = newSize;
                 }
             }
 
@@ -244,9 +244,9 @@ namespace BelreTo.Forms
             {
                 if (c.GetType() == typeof(TwFlatTabControl))
                 {
-                    foreach (Control cc in ((TwFlatTabControl)c).TabPages)
+                    foreach (Control tabPage in ((TwFlatTabControl)c).TabPages)
                     {
-                        UpdateChildComponentTwStyle(cc.Controls);
+                        UpdateChildComponentTwStyle(tabPage.Controls);
                     }
                 }
                 else if (c.GetType() == typeof(TwPageView) || c.GetType() == typeof(TwImagePageView))

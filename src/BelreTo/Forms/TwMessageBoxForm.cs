@@ -49,7 +49,7 @@ namespace BelreTo.Forms
             IsClosed = false;
 
             this.Font = new System.Drawing.Font(Style.GetFontFamily(), 8.5f, System.Drawing.FontStyle.Regular);
-            table.CellPaint += new TableLayoutCellPaintEventHandler(TableLayoutPanel1_CellPaint);
+            table.CellPaint += new TableLayoutCellPaintEventHandler(Table_CellPaint);
         }
 
         protected override void OnClosing(CancelEventArgs e)
@@ -132,52 +132,52 @@ namespace BelreTo.Forms
                 dialogResultOK = DialogResult.Yes;
                 dialogResultNO = DialogResult.No;
 
-                TwButton btn1 = new TwButton();
-                btn1.SetTwStyle(Style);
-                btn1.Text = TALBEVANResources.MessageBoxButtonNo;
-                btn1.ConfirmButtonStyle = false;
-                btn1.Margin = new Padding(space, space, 0, 0);
-                btn1.Click += new EventHandler(NoButton_Click);
+                TwButton noButton = new TwButton();
+                noButton.SetTwStyle(Style);
+                noButton.Text = TALBEVANResources.MessageBoxButtonNo;
+                noButton.ConfirmButtonStyle = false;
+                noButton.Margin = new Padding(space, space, 0, 0);
+                noButton.Click += new EventHandler(NoButton_Click);
 
-                buttonFlowPanel.Controls.Add(btn1);
+                buttonFlowPanel.Controls.Add(noButton);
 
-                TwButton btn2 = new TwButton();
-                btn2.SetTwStyle(Style);
-                btn2.Text = TALBEVANResources.MessageBoxButtonYes;
-                btn2.ConfirmButtonStyle = true;
-                btn2.Margin = new Padding(space, space, 0, 0);
-                btn2.Click += new EventHandler(OkButton_Click);
+                TwButton okButton = new TwButton();
+                okButton.SetTwStyle(Style);
+                okButton.Text = TALBEVANResources.MessageBoxButtonYes;
+                okButton.ConfirmButtonStyle = true;
+                okButton.Margin = new Padding(space, space, 0, 0);
+                okButton.Click += new EventHandler(OkButton_Click);
 
-                buttonFlowPanel.Controls.Add(btn2);
+                buttonFlowPanel.Controls.Add(okButton);
 
                 // Each button counts its left margin plus an equal gap. For example, a 75-wide
                 // button gives (10 + 75 + 10) * 2 = 190, using the second button's width for both.
-                totWidth += (space + btn2.Width + space) * 2; // NO button & OK button width calculation
+                totWidth += (space + okButton.Width + space) * 2; // NO button & OK button width calculation
             }
             else if (Buttons == MessageBoxButtons.RetryCancel || Buttons == MessageBoxButtons.OKCancel)
             {
                 dialogResultOK = Buttons == MessageBoxButtons.OKCancel ? DialogResult.OK : DialogResult.Retry;
                 dialogResultNO = DialogResult.Cancel;
 
-                TwButton btn1 = new TwButton();
-                btn1.SetTwStyle(Style);
-                btn1.Text = TALBEVANResources.MessageBoxButtonCancel;
-                btn1.ConfirmButtonStyle = false;
-                btn1.Margin = new Padding(space, space, 0, 0);
-                btn1.Click += new EventHandler(NoButton_Click);
+                TwButton noButton = new TwButton();
+                noButton.SetTwStyle(Style);
+                noButton.Text = TALBEVANResources.MessageBoxButtonCancel;
+                noButton.ConfirmButtonStyle = false;
+                noButton.Margin = new Padding(space, space, 0, 0);
+                noButton.Click += new EventHandler(NoButton_Click);
 
-                buttonFlowPanel.Controls.Add(btn1);
+                buttonFlowPanel.Controls.Add(noButton);
 
-                TwButton btn2 = new TwButton();
-                btn2.SetTwStyle(Style);
-                btn2.Text = Buttons == MessageBoxButtons.OKCancel ? TALBEVANResources.MessageBoxButtonOk : TALBEVANResources.MessageBoxButtonRetry;
-                btn2.ConfirmButtonStyle = true;
-                btn2.Margin = new Padding(space, space, 0, 0);
-                btn2.Click += new EventHandler(OkButton_Click);
+                TwButton okButton = new TwButton();
+                okButton.SetTwStyle(Style);
+                okButton.Text = Buttons == MessageBoxButtons.OKCancel ? TALBEVANResources.MessageBoxButtonOk : TALBEVANResources.MessageBoxButtonRetry;
+                okButton.ConfirmButtonStyle = true;
+                okButton.Margin = new Padding(space, space, 0, 0);
+                okButton.Click += new EventHandler(OkButton_Click);
 
-                buttonFlowPanel.Controls.Add(btn2);
+                buttonFlowPanel.Controls.Add(okButton);
 
-                totWidth += (space + btn2.Width + space) * 2; // Retry or OK button & Cancel button width calculation
+                totWidth += (space + okButton.Width + space) * 2; // Retry or OK button & Cancel button width calculation
             }
             else
             {
@@ -216,7 +216,7 @@ namespace BelreTo.Forms
         /// Paints the top gap and the message row white behind the icon and label, and leaves the
         /// button row (row 2) in the form's own background.
         /// </summary>
-        void TableLayoutPanel1_CellPaint(object sender, TableLayoutCellPaintEventArgs e)
+        void Table_CellPaint(object sender, TableLayoutCellPaintEventArgs e)
         {
             if (e.Row <= 1)
             {

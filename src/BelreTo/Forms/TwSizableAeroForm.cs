@@ -30,8 +30,8 @@ namespace BelreTo.Forms
             this.FormBorderStyle = FormBorderStyle.Sizable;
             this.ShowInTaskbar = false;
 
-            this.LocationChanged += new EventHandler(Form1_LocationChanged);
-            this.Load += new EventHandler(Form1_Load1);
+            this.LocationChanged += new EventHandler(TwSizableAeroForm_LocationChanged);
+            this.Load += new EventHandler(TwSizableAeroForm_Load);
         }
 
 
@@ -74,7 +74,7 @@ namespace BelreTo.Forms
             ChildForm.BringToFront();
         }
 
-        void Form1_Load1(object sender, EventArgs e)
+        void TwSizableAeroForm_Load(object sender, EventArgs e)
         {
             // Uses the fixed +16/+9 border allowance whatever the border style. With Aero, the
             // shadow comes from DwmDropShadow rather than from the class style in CreateParams.
@@ -116,12 +116,12 @@ namespace BelreTo.Forms
             }
         }
 
-        private void Form1_Resize(object sender, EventArgs e)
+        private void TwSizableAeroForm_Resize(object sender, EventArgs e)
         {
 
         }
 
-        void Form1_LocationChanged(object sender, EventArgs e)
+        void TwSizableAeroForm_LocationChanged(object sender, EventArgs e)
         {
             // Moving the frame drags the child along at the offset UpdateSizeLoc uses for the border.
             if (this.FormBorderStyle == FormBorderStyle.Sizable)

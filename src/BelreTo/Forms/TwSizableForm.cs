@@ -98,7 +98,7 @@ namespace BelreTo.Forms
         //constructor
         public TwSizableForm()
         {
-            // boolean value which is determined according to the WindowsVista's Aerowheter Style
+            // boolean value which is determined according to the WindowsVista's Aero style
             m_aeroEnabled = false;
             InitializeComponent();
 
@@ -106,7 +106,7 @@ namespace BelreTo.Forms
             this.AllowTransparency = true;
             this.TransparencyKey = Color.Red;
 
-            //just in case another form looks for ShowInTaskBar property or in our application we need to minimize it just prvide ShowInTaskbar as true
+            //just in case another form looks for ShowInTaskBar property or in our application we need to minimize it just provide ShowInTaskbar as true
             this.ShowInTaskbar = true;
 
             //removes the caption bar
@@ -232,12 +232,12 @@ namespace BelreTo.Forms
         /// </summary>
         private bool CheckAeroEnabled()
         {
-            int op = 0;
+            int enabled = 0;
             if (Environment.OSVersion.Version.Major >= 6)
             {
-                DwmIsCompositionEnabled(ref op);
+                DwmIsCompositionEnabled(ref enabled);
 
-                if (op != 1)
+                if (enabled != 1)
                 {
                     return false;
                 }

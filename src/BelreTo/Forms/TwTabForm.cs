@@ -19,7 +19,7 @@ namespace BelreTo.Forms
         private static readonly object itemClickEventKey = new object();
         private static readonly object collapsedEventKey = new object();
         private const int FormCaptionHeight = 0;
-        private const int BottomButtonOffset = 32;  //Defines how far the bottom buttons will be placed staring from bottom.
+        private const int BottomButtonOffset = 32;  //Defines how far the bottom buttons will be placed starting from bottom.
         internal const int CollapsedSideBarWidth = 48;
         internal const int UnCollapsedSideBarWidth = 240;
 
@@ -29,13 +29,13 @@ namespace BelreTo.Forms
         private PictureBox menuButton = new PictureBox();
         protected readonly Size IconSize = new Size(46, 40);
         private readonly int SideBarTopOffset = 120;
-        internal bool SideBarCollaped = false;
+        internal bool SideBarCollapsed = false;
         private ImageList buttonImageList;
         private string title;
         private string subTitle;
         private ImageList sideBottomButtons;
         private int bottomPanelHeight = 0;
-        private bool useBootomBar = false;
+        private bool useBottomBar = false;
         private ITwStyle style;
         protected EventHandlerList itemClickEventDelegates = new EventHandlerList();
         protected EventHandlerList collapsedEventDelegates = new EventHandlerList();
@@ -68,7 +68,7 @@ namespace BelreTo.Forms
         /// </summary>
         public bool IsSideBarCollapsed
         {
-            get { return SideBarCollaped; }
+            get { return SideBarCollapsed; }
             private set { }
         }
 
@@ -79,8 +79,8 @@ namespace BelreTo.Forms
         /// </summary>
         public bool UseBottomBar
         {
-            get { return useBootomBar; }
-            set { useBootomBar = value; }
+            get { return useBottomBar; }
+            set { useBottomBar = value; }
         }
 
         [Description("Style settings")]
@@ -216,7 +216,7 @@ namespace BelreTo.Forms
             // Side bar collapsed status
             if (flatTabTableLayout != null)
             {
-                if (SideBarCollaped == true)
+                if (SideBarCollapsed == true)
                 {
                     flatTabTableLayout.ColumnStyles[0].Width = TwUtil.GetDPIScaledValue(CollapsedSideBarWidth);
                     flatTabTableLayout.Size = new System.Drawing.Size(TwUtil.GetDPIScaledValue(CollapsedSideBarWidth), flatTabTableLayout.Size.Height);
@@ -233,7 +233,7 @@ namespace BelreTo.Forms
             {
                 if (FlatTabControl != null)
                 {
-                    if (useBootomBar == true)
+                    if (useBottomBar == true)
                     {
                         BottomPanel.Size = new System.Drawing.Size(BottomPanel.Width, BottomPanelHeight);
                         BottomPanel.Visible = true;
@@ -317,7 +317,7 @@ namespace BelreTo.Forms
 
         private void MenuButton_Click(object sender, EventArgs e)
         {
-            if (SideBarCollaped)
+            if (SideBarCollapsed)
             {
                 CollapseSideBar(false);
             }
@@ -330,7 +330,7 @@ namespace BelreTo.Forms
         public void CollapseSideBar(bool collapsed)
         {
             // Store new indicator
-            SideBarCollaped = collapsed;
+            SideBarCollapsed = collapsed;
 
             // Update locations
             UpdateLocAndSize();
@@ -373,12 +373,12 @@ namespace BelreTo.Forms
         private void CreateSideButton(int index, TabPage tabPage)
         {
             string controlName = "sideButton" + tabPage.Name;
-            Control side_button = GetSideBarButton(controlName);
+            Control sideButton = GetSideBarButton(controlName);
 
-            side_button.Name = controlName;
-            side_button.Size = new Size(TwUtil.GetDPIScaledValue(UnCollapsedSideBarWidth), IconSize.Height);
-            side_button.Text = tabPage.Text;
-            mainPanel.Controls.Add(side_button);
+            sideButton.Name = controlName;
+            sideButton.Size = new Size(TwUtil.GetDPIScaledValue(UnCollapsedSideBarWidth), IconSize.Height);
+            sideButton.Text = tabPage.Text;
+            mainPanel.Controls.Add(sideButton);
         }
 
         private void CreateSideBottomButtons()
@@ -396,17 +396,17 @@ namespace BelreTo.Forms
         private void CreateSideBottomButton(int index, string key, Image image)
         {
             string controlName = "sideBottomButton" + key;
-            Control side_button = GetSideBarButton(controlName);
+            Control sideButton = GetSideBarButton(controlName);
 
             int x = 1;
             int y = 1;
 
-            side_button.Name = controlName;
-            side_button.Size = new Size(TwUtil.GetDPIScaledValue(UnCollapsedSideBarWidth), IconSize.Height);
-            side_button.Location =new Point(x,  y);
-            side_button.Text = key;
-            Console.WriteLine("create button: " + side_button.Name);
-            mainPanel.Controls.Add(side_button);
+            sideButton.Name = controlName;
+            sideButton.Size = new Size(TwUtil.GetDPIScaledValue(UnCollapsedSideBarWidth), IconSize.Height);
+            sideButton.Location =new Point(x,  y);
+            sideButton.Text = key;
+            Console.WriteLine("create button: " + sideButton.Name);
+            mainPanel.Controls.Add(sideButton);
         }
 
         private void InvalidateSideButtons()
@@ -436,10 +436,10 @@ namespace BelreTo.Forms
                     int newX = 1;
                     int newY = mainPanel.Height - TwUtil.GetDPIScaledValue(BottomButtonOffset + 12) - ((c.Height) * sideButtonsCount);
                     sideButtonsCount++;
-                    Point newLoacation = new Point(newX, newY);
-                    if (c.Location != newLoacation)
+                    Point newLocation = new Point(newX, newY);
+                    if (c.Location != newLocation)
                     {
-                        c.Location = newLoacation;
+                        c.Location = newLocation;
                     }
                 }
                 else if (c.Name.Contains("sideButton"))
@@ -447,10 +447,10 @@ namespace BelreTo.Forms
                     int newX = 1;
                     int newY = (menuButton.Location.Y) + TwUtil.GetDPIScaledValue(95) + (c.Height) * topButtonsCount;
                     topButtonsCount++;
-                    Point newLoacation = new Point(newX, newY);
-                    if (c.Location != newLoacation)
+                    Point newLocation = new Point(newX, newY);
+                    if (c.Location != newLocation)
                     {
-                        c.Location = newLoacation;
+                        c.Location = newLocation;
                     }
                 }
 
@@ -548,7 +548,7 @@ namespace BelreTo.Forms
 
         private void DrawSubTitle(PaintEventArgs e, string text)
         {
-            if (SideBarCollaped) { return; }
+            if (SideBarCollapsed) { return; }
             e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
             e.Graphics.TextRenderingHint =System.Drawing.Text.TextRenderingHint.AntiAlias;
             SizeF txtSize = e.Graphics.MeasureString(text, titleFont);
@@ -601,7 +601,6 @@ namespace BelreTo.Forms
 
         private void InitializeComponent()
         {
-            TwDefaultStyle style1 = new TwDefaultStyle();
             this.flatTabTableLayout = new System.Windows.Forms.TableLayoutPanel();
             this.mainPanel = new BelreTo.Controls.TwPanel();
             this.FlatTabControl = new BelreTo.Controls.TwFlatTabControl();

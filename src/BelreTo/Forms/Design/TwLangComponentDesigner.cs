@@ -55,15 +55,15 @@ namespace BelreTo.Forms.Design
 
             string controlNamesList = "";
             controlNamesList = ListControls(parentForm, controlNamesList);
-            SaveFileDialog sf = new SaveFileDialog();
-            sf.FileName = rootComponentClassName + "_default.xml";
-            if (sf.ShowDialog() == DialogResult.OK)
+            SaveFileDialog saveDialog = new SaveFileDialog();
+            saveDialog.FileName = rootComponentClassName + "_default.xml";
+            if (saveDialog.ShowDialog() == DialogResult.OK)
             {
                 List<Form> rootForms = new List<Form>();
                 rootForms.Add(parentForm);
-                List<Type> c = GetConstantTypes();
+                List<Type> constantTypes = GetConstantTypes();
 
-                TwLanguage.LanguageManager.GenerateLanguageXml(sf.FileName, rootForms, c, true);
+                TwLanguage.LanguageManager.GenerateLanguageXml(saveDialog.FileName, rootForms, constantTypes, true);
             }
         }
 
