@@ -535,11 +535,11 @@ namespace BelreTo.Controls
             Queue<TwImageBox> newQueue = new Queue<TwImageBox>();
             
             int currentId = 0;
-            int imageIndex = (int)(scrollBarValue / (this.ImageBoxSize.Width + TwImageListView.ImageOffset));
+            int imageIndex = scrollBarValue / (this.ImageBoxSize.Width + TwImageListView.ImageOffset);
             int xOffset = scrollBarValue - (imageIndex * (this.ImageBoxSize.Width + TwImageListView.ImageOffset));
             TwImageBox missingValuePictureBox = null;
 
-            double imagesPerView = Math.Floor((double)this.Width / (double)(this.ImageBoxSize.Width + TwImageListView.ImageOffset));
+            double imagesPerView = Math.Floor((double)this.Width / (this.ImageBoxSize.Width + TwImageListView.ImageOffset));
 
             double imageBoxFullWidth = (this.images.Count - imagesPerView) * this.ImageBoxSize.Width + ((this.images.Count - imagesPerView)*TwImageListView.ImageOffset) + this.ImageBoxSize.Width;
 

@@ -372,7 +372,7 @@ namespace BelreTo.Controls {
                     double newWidth = Convert.ToInt32(this.PreviewImage.Width);
                     double controlHeight = Convert.ToInt32(imageToEdit.Height);
                     double controlWidth = Convert.ToInt32(imageToEdit.Width);
-                    double ratio = (double)zoomPercentage / 100;
+                    double ratio = zoomPercentage / 100;
                     newHeight = (int)(pictureHeight * ratio);
                     newWidth = (int)(pictureWidth * ratio);
                     double deltaRatio = newHeight / controlHeight;

@@ -50,7 +50,7 @@ namespace BelreTo.Controls
             SuspendLayout();
             Name = "TALBEVANCheckBox";
             Size = new Size(142, TwUtil.GetDPIScaledValue(32));
-            Click += new EventHandler(TALBEVANCheckBox_Click);
+            Click += new EventHandler(TALBEVANToggleSwitch_Click);
             ResumeLayout(false);
         }
 
@@ -179,14 +179,14 @@ namespace BelreTo.Controls
         }
 
 
-        private void TALBEVANCheckBox_Load(object sender, EventArgs e)
+        private void TALBEVANToggleSwitch_Load(object sender, EventArgs e)
         {
             Invalidate();
             BackColor = style.GetControlForeColor();
         }
 
 
-        private void TALBEVANCheckBox_Click(Object sender, EventArgs e)
+        private void TALBEVANToggleSwitch_Click(Object sender, EventArgs e)
         {
             if (((MouseEventArgs)e).Button == MouseButtons.Left)
             {
