@@ -297,6 +297,8 @@ namespace BelreTo.Tests
             combo.Items.Add(300);
             combo.SelectedIndex = 2;
             Assert.Equal("300", combo.PromptText);
+            combo.SelectedIndex = -1;
+            Assert.Equal("", combo.PromptText);
 
             using (Bitmap bmp = new Bitmap(100, 20))
             using (Graphics g = Graphics.FromImage(bmp))

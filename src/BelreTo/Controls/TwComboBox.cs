@@ -178,7 +178,8 @@ namespace BelreTo.Controls
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             this.drawPrompt = !(this.SelectedIndex == -1);
-            this.PromptText = this.GetItemText(SelectedItem);
+            // Mono's GetItemText throws on null (no choice)
+            this.PromptText = this.GetItemText(SelectedItem ?? "");
             base.OnSelectedIndexChanged(e);
             this.Invalidate();
         }
